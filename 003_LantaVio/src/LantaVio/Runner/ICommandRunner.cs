@@ -1,0 +1,11 @@
+using LantaVio.Domain;
+
+namespace LantaVio.Runner
+{
+    internal interface ICommandRunner
+    {
+        void Prepare(Command command);
+
+        Response RunCommand(Command command);
+    }
+}
