@@ -1,0 +1,10 @@
+namespace Quicker.Public.Enums
+{
+    /// <summary>
+    /// 步骤分类
+    /// </summary>
+    public enum StepCategory
+    {
+        Other
+    }
+}
