@@ -13,7 +13,7 @@ NA,
 Root,
 Object,
 Value,
-Method
+Method, Namespace, Class, Proc, Field
 }
 }
 namespace Westwind.Scripting
