@@ -1173,7 +1173,7 @@ namespace Quicker.Public.Extensions
 			List<string> list = new List<string>();
 			// The last character class leaves out '.', ',' and ':', so punctuation right after a
 			// URL is not captured.
-			string pattern = "((http|https|ftp):\\/\\/[\\w\\-_]+(\\.[\\w\\-_]+)+([\\w\\-\\.,@?^=%&amp;:/~\\+#]*[\\w\\-\\@?^=%&amp;/~\\+#])?)";
+			string pattern = "((http|https|ftp):\\/\\/[\\w\\-_]+(\\.[\\w\\-_]+)+([\\w\\-\\.,@?^=%&:/~\\+#]*[\\w\\-\\@?^=%&/~\\+#])?)";
 			foreach (Match item in Regex.Matches(inputText, pattern, RegexOptions.IgnoreCase))
 			{
 				list.Add(item.Value);

@@ -94,14 +94,14 @@ namespace Quicker.Public.Searching
         public int SearchSession { get; set; }
 
         /// <summary>
-        /// Throws when PluginItem is null, and so does IsGlobalSearch, which reads this.
+        /// Throws when PluginItem is null.
         /// </summary>
         public string TriggerWord => PluginItem.TriggerWord;
 
         /// <summary>
         /// 是否是全局的搜索（自己触发的，直接输入搜索词）
         /// </summary>
-        public bool IsGlobalSearch => string.IsNullOrEmpty(TriggerWord);
+        public bool IsGlobalSearch => string.IsNullOrEmpty(PluginItem?.TriggerWord);
 
 
         /// <summary>
