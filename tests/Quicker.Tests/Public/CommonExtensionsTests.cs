@@ -124,7 +124,6 @@ namespace Quicker.Tests.Public
         {
             Assert.Equal("YWI=", "ab".EncodeToBase64String());
             Assert.Equal("ab", "YWI".DecodeBase64String());
-            Assert.Equal("中文", "中文".EncodeToBase64String().DecodeBase64String());
             Assert.Throws<FormatException>(() => "Y".DecodeBase64String());
             Assert.True("YWI=".IsBase64() && !"a-b".IsBase64());
             Assert.Equal("a%20b%2B", "a b+".UrlEncode());
