@@ -456,7 +456,7 @@ namespace Quicker.Domain.Services
             return true;
         }
 
-        private void ReleaseHotKeys()
+        public void ReleaseHotKeys()
         {
             var wih = new WindowInteropHelper(_mainWindow);
             foreach (var kv in _registeredHotkeys)

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using log4net;
+using Newtonsoft.Json;
+using Quicker.Common;
+using Quicker.Common.Entities;
+
+namespace Quicker.Domain.Services
+{
+    /// <summary>
+    /// The user's data: settings, power keys and actions, kept as JSON files in the user's data
+    /// folder, and the state of the signed-in account.
+    /// </summary>
+    public class DataService
+    {
+        private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private const string SettingsFile = "settings.json";
+        private const string PowerKeysFile = "powerkeys.json";
+        private const string ActionsFile = "actions.json";
+
+        private readonly object _fileLock = new object();
+        private IDictionary<int, PowerKey> _powerKeys = new Dictionary<int, PowerKey>();
+        private List<ActionItem> _actions = new List<ActionItem>();
+        private bool _isPro;
+        private bool _isDemoUser;
+        private DateTime _demoEndDate;
+
+        public DataService(string dataFolder)
+        {
+            DataFolder = dataFolder;
+        }
+
+        /// <summary>
+        /// The user's data folder under the application data folder, named for the app.
+        /// </summary>
+        public static string DefaultDataFolder => Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+            typeof(DataService).Assembly.GetName().Name);
+
+        public string DataFolder { get; }
+
+        public UserSettings Settings { get; private set; } = new UserSettings();
+
+        /// <summary>
+        /// Time the last sync finished; null before the first.
+        /// </summary>
+        public DateTime? LastSyncTime { get; private set; }
+
+        public event EventHandler SyncCompleted;
+
+        /// <summary>
+        /// Reads the settings, power keys and actions; a missing file keeps the defaults.
+        /// </summary>
+        public void LoadData()
+        {
+            Settings = Read<UserSettings>(SettingsFile) ?? new UserSettings();
+            _powerKeys = Read<Dictionary<int, PowerKey>>(PowerKeysFile) ?? new Dictionary<int, PowerKey>();
+            _actions = Read<List<ActionItem>>(ActionsFile) ?? new List<ActionItem>();
+        }
+
+        public void SaveSettings(UserSettings settings)
+        {
+            Settings = settings ?? throw new ArgumentNullException(nameof(settings));
+            Write(SettingsFile, Settings);
+        }
+
+        /// <summary>
+        /// Saves the current settings object after it was changed in place.
+        /// </summary>
+        public void TriggerSaveSettings()
+        {
+            SaveSettings(Settings);
+        }
+
+        public IDictionary<int, PowerKey> GetPowerKeys()
+        {
+            return _powerKeys;
+        }
+
+        public void SavePowerKeysData(IDictionary<int, PowerKey> powerKeys)
+        {
+            _powerKeys = powerKeys ?? new Dictionary<int, PowerKey>();
+            Write(PowerKeysFile, _powerKeys);
+        }
+
+        public ActionItem GetActionById(string id)
+        {
+            if (string.IsNullOrEmpty(id)) return null;
+            return _actions.FirstOrDefault(x => x.Id == id);
+        }
+
+        public ActionItem GetActionByTitle(string title)
+        {
+            if (string.IsNullOrEmpty(title)) return null;
+            return _actions.FirstOrDefault(x => string.Equals(x.Title, title, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public IList<ActionItem> GetActions()
+        {
+            return _actions.ToList();
+        }
+
+        /// <summary>
+        /// Starts a sync in the background. Plain stand-in for the data sync (the server side of
+        /// the sync is not part of this program): it writes the local data to the data folder and
+        /// reports the time it finished.
+        /// </summary>
+        public Task TriggerSync()
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    Write(SettingsFile, Settings);
+                    Write(PowerKeysFile, _powerKeys);
+                    Write(ActionsFile, _actions);
+                    LastSyncTime = DateTime.Now;
+                    SyncCompleted?.Invoke(this, EventArgs.Empty);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error("同步失败", ex);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Takes the account state from the web API's sign-in answer.
+        /// </summary>
+        public void SetAccountState(bool isPro, bool isDemoUser, DateTime demoEndDate)
+        {
+            _isPro = isPro;
+            _isDemoUser = isDemoUser;
+            _demoEndDate = demoEndDate;
+        }
+
+        /// <summary>
+        /// The paid edition, as the sign-in answered it; false when not signed in.
+        /// </summary>
+        public bool IsProNow => _isPro;
+
+        public bool IsDemoUser => _isDemoUser;
+
+        public DateTime GetDemoEndDate()
+        {
+            return _demoEndDate;
+        }
+
+        private T Read<T>(string fileName) where T : class
+        {
+            var path = Path.Combine(DataFolder, fileName);
+            lock (_fileLock)
+            {
+                if (!File.Exists(path)) return null;
+                try
+                {
+                    return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error("读取数据文件出错：" + path, ex);
+                    return null;
+                }
+            }
+        }
+
+        private void Write(string fileName, object data)
+        {
+            lock (_fileLock)
+            {
+                Directory.CreateDirectory(DataFolder);
+                var path = Path.Combine(DataFolder, fileName);
+                var temp = path + ".tmp";
+                File.WriteAllText(temp, JsonConvert.SerializeObject(data, Formatting.Indented));
+                if (File.Exists(path)) File.Delete(path);
+                File.Move(temp, path);
+            }
+        }
+    }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
+using log4net;
+
+namespace Quicker.Utilities
+{
+    public static class AppHelper
+    {
+        private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        /// <summary>
+        /// Set by the app start once the WPF application runs. Without it, messages only go to the
+        /// log (tests run the services under Mono, which has no WPF).
+        /// </summary>
+        public static bool UiAvailable { get; set; }
+
+        /// <summary>
+        /// Shows a warning; a modal one waits for the user, otherwise the caller goes on at once.
+        /// </summary>
+        public static void ShowWarning(string message, bool modal = true)
+        {
+            _logger.Warn(message);
+            if (UiAvailable) ShowMessage(message, "警告", true, modal);
+        }
+
+        public static void ShowInformation(string message, bool modal = true)
+        {
+            _logger.Info(message);
+            if (UiAvailable) ShowMessage(message, "提示", false, modal);
+        }
+
+        private static void ShowMessage(string message, string caption, bool warning, bool modal)
+        {
+            var icon = warning ? MessageBoxImage.Warning : MessageBoxImage.Information;
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null) return;
+            if (modal)
+            {
+                dispatcher.Invoke(() => MessageBox.Show(message, caption, MessageBoxButton.OK, icon));
+            }
+            else
+            {
+                dispatcher.BeginInvoke(new Action(() => MessageBox.Show(message, caption, MessageBoxButton.OK, icon)));
+            }
+        }
+
+        public static bool Confirm(string message, MessageBoxImage icon = MessageBoxImage.Warning)
+        {
+            return RunOnUi(() => MessageBox.Show(message, "请确认", MessageBoxButton.YesNo, icon)) == MessageBoxResult.Yes;
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread: at once when already there, else queued (async) or
+        /// waited for.
+        /// </summary>
+        public static void RunOnUiThread(bool async, Action action, DispatcherPriority priority = DispatcherPriority.Normal)
+        {
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else if (async)
+            {
+                dispatcher.BeginInvoke(action, priority);
+            }
+            else
+            {
+                dispatcher.Invoke(action, priority);
+            }
+        }
+
+        private static T RunOnUi<T>(Func<T> func)
+        {
+            var dispatcher = Application.Current?.Dispatcher;
+            return dispatcher == null || dispatcher.CheckAccess() ? func() : dispatcher.Invoke(func);
+        }
+
+        /// <summary>
+        /// Adds a menu item (at insertIndex, or at the end) and returns it; icon is an image
+        /// path or URI, empty for none.
+        /// </summary>
+        public static MenuItem AddMenuItem(ItemCollection items, string header, string toolTip, string icon,
+            RoutedEventHandler onClick, int insertIndex = -1)
+        {
+            var menuItem = new MenuItem { Header = header };
+            if (!string.IsNullOrEmpty(toolTip)) menuItem.ToolTip = toolTip;
+            if (!string.IsNullOrEmpty(icon))
+            {
+                menuItem.Icon = new Image
+                {
+                    Source = new BitmapImage(new Uri(icon, UriKind.RelativeOrAbsolute)),
+                    Width = 16,
+                    Height = 16
+                };
+            }
+            if (onClick != null) menuItem.Click += onClick;
+            if (insertIndex >= 0 && insertIndex <= items.Count)
+            {
+                items.Insert(insertIndex, menuItem);
+            }
+            else
+            {
+                items.Add(menuItem);
+            }
+            return menuItem;
+        }
+
+        /// <summary>
+        /// True when the box holds an integer within min..max.
+        /// </summary>
+        public static bool ValidateNumberInput(TextBox textBox, int min, int max)
+        {
+            return int.TryParse(textBox.Text?.Trim(), out var value) && value >= min && value <= max;
+        }
+
+        public static string GetAppExePath()
+        {
+            return (Assembly.GetEntryAssembly() ?? typeof(AppHelper).Assembly).Location;
+        }
+
+        public static string GetCurrAppVersion()
+        {
+            return typeof(AppHelper).Assembly.GetName().Version.ToString();
+        }
+
+        /// <summary>
+        /// The version the app reports to the web API.
+        /// </summary>
+        public static string GetSoftVersion()
+        {
+            return GetCurrAppVersion();
+        }
+
+        /// <summary>
+        /// Opens a URL or file with its associated program; a failure is shown as a warning.
+        /// </summary>
+        public static bool TryOpenUrlOrFile(string urlOrFile)
+        {
+            if (string.IsNullOrWhiteSpace(urlOrFile)) return false;
+            try
+            {
+                Process.Start(new ProcessStartInfo(urlOrFile.Trim()) { UseShellExecute = true });
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ShowWarning("打开失败：" + urlOrFile + "\n" + ex.Message, false);
+                return false;
+            }
+        }
+    }
+}
