@@ -33,14 +33,18 @@ namespace Quicker.Domain.Services
     public class HotKeyMgr
     {
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        private readonly PopupWindow _mainWindow;
+        // The window and its source are kept in object fields so that the class loads without WPF
+        // (Mono resolves field types on load; the tests call IsProcessAllowed under Mono).
+        private object _mainWindowRef;
+        private object _sourceRef;
+        private PopupWindow _mainWindow { get => (PopupWindow)_mainWindowRef; set => _mainWindowRef = value; }
         private readonly ITinyMessengerHub _hub;
         private readonly DataService _dataService;
         private readonly PopupMgr _popupMgr;
         private readonly AppServer _appServer;
         private readonly PopupState _popupState;
         private readonly TextFloatPanelMgr _textFloatPanelMgr;
-        private HwndSource _source;
+        private HwndSource _source { get => (HwndSource)_sourceRef; set => _sourceRef = value; }
         private const int PANEL_TRIGGER_KEY_ID = 9000;
         private const int PAUSE_POPUP_KEYID = 9001;
         private const int APP_START_VOICE_INPUT = 9002;
