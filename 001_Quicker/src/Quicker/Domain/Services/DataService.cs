@@ -21,6 +21,7 @@ namespace Quicker.Domain.Services
         private const string SettingsFile = "settings.json";
         private const string PowerKeysFile = "powerkeys.json";
         private const string ActionsFile = "actions.json";
+        private const string LeftButtonPlusFile = "leftbuttonplus.json";
 
         private readonly object _fileLock = new object();
         private IDictionary<int, PowerKey> _powerKeys = new Dictionary<int, PowerKey>();
@@ -85,6 +86,19 @@ namespace Quicker.Domain.Services
         {
             _powerKeys = powerKeys ?? new Dictionary<int, PowerKey>();
             Write(PowerKeysFile, _powerKeys);
+        }
+
+        /// <summary>
+        /// The user's left-button-plus set; null when the user has none saved.
+        /// </summary>
+        public IList<PowerKeyActionItem> GetLeftButtonPlusActions()
+        {
+            return Read<List<PowerKeyActionItem>>(LeftButtonPlusFile);
+        }
+
+        public void SaveLeftButtonPlusActions(IList<PowerKeyActionItem> actions)
+        {
+            Write(LeftButtonPlusFile, actions ?? new List<PowerKeyActionItem>());
         }
 
         public ActionItem GetActionById(string id)
