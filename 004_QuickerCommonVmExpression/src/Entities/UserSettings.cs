@@ -48,6 +48,11 @@ namespace Quicker.Common.Entities
         /// </summary>
         public string HotKeysData { get; set; }
 
+        // Power keys: how long the second key is awaited after the leader key, and whether the
+        // available combinations are shown meanwhile.
+        public int PowerKeyTimeoutMs { get; set; } = 1000;
+        public bool ShowPowerKeyTip { get; set; }
+
         // Circle menu and gestures
         public bool EnableCircleMenu { get; set; }
         public int GestureTrigger { get; set; }

@@ -175,6 +175,20 @@ namespace Quicker.View.LeftButton
             _collectionView.Refresh();
         }
 
+        private void BtnRestoreItemDefault_OnClick(object sender, RoutedEventArgs e)
+        {
+            var item = _currentSelectedItem;
+            var preDefined = LeftButtonPlusService.GetSystemPreDefinedActions().FirstOrDefault(x => x.SecondaryKey == item?.SecondaryKey);
+            if (preDefined == null) return;
+            if (!AppHelper.Confirm("您确认要还原此项的系统默认设置么？", MessageBoxImage.Question)) return;
+
+            // The form's edits are dropped: the item is replaced before a selection change could
+            // save them into it, and selecting the default fills the form again.
+            _currentSelectedItem = null;
+            _actionItems[_actionItems.IndexOf(item)] = preDefined;
+            LvActions.SelectedItem = preDefined;
+        }
+
         private void BtnAddKey_OnClick(object sender, RoutedEventArgs e)
         {
             var keycode = KeyEditor?.Hotkey?.Key;

@@ -34,12 +34,12 @@ namespace Quicker.View.PowerKeys
             if (_dataService.IsProNow)
             {
                 PnlVersionTip.Visibility = Visibility.Collapsed;
-                LblVersionTip.Text = "此功能为专业版功能，免费版可试用半年。(" +
-                                     _dataService.GetDemoEndDate().ToString("yyyy-MM-dd") + "到期)";
             }
             else
             {
                 PnlVersionTip.Visibility = Visibility.Visible;
+                LblVersionTip.Text = "此功能为专业版功能，免费版可试用半年。(" +
+                                     _dataService.GetDemoEndDate().ToString("yyyy-MM-dd") + "到期)";
             }
 
             _powerKeys = _dataService.GetPowerKeys();
@@ -526,7 +526,7 @@ namespace Quicker.View.PowerKeys
             }
 
             var actions = LvActions.SelectedItems.Cast<PowerKeyActionItem>().ToList();
-            var win = new SharePowerKeyWindow(CurrentPowerKey, actions, GroupTab.SelectedItem?.ToString())
+            var win = new SharePowerKeyWindow(CurrentPowerKey, actions, GetCurrGroupName())
             {
                 Owner = this
             };
