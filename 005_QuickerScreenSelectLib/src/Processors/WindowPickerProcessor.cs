@@ -203,6 +203,7 @@ namespace Quicker.ScreenSelectLib.Processors
 			var result = new ScreenSelectResult {
 	            IsSuccess = _prevHwnd != IntPtr.Zero,
 	            WindowHandle = _prevHwnd,
+	            ControlHandle = _detectLevel == WindowDetectLevel.Control ? _prevDetectHWnd : IntPtr.Zero,
 	            Rectangle = _lastHWndRect
 	        };
 			SelectorForm.SetResult(result, true);
