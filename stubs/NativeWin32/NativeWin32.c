@@ -183,8 +183,6 @@ void *GetWindowDC(HWND hwnd)
     return dc;
 }
 
-void *GetDC(HWND hwnd) { return GetWindowDC(hwnd); }
-
 int ReleaseDC(HWND hwnd, void *hdc)
 {
     (void)hwnd;
