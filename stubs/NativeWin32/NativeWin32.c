@@ -26,14 +26,21 @@ typedef struct { int x, y; } POINT;
 static Display *dpy;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static int x_error;
+static XErrorHandler prev_handler;
 
-static int on_error(Display *d, XErrorEvent *e) { (void)d; (void)e; x_error = 1; return 0; }
+/* X errors of this connection are noted; those of other connections (Mono's) go to their handler */
+static int on_error(Display *d, XErrorEvent *e)
+{
+    if (d != dpy) return prev_handler ? prev_handler(d, e) : 0;
+    x_error = 1;
+    return 0;
+}
 
 static Display *display(void)
 {
     if (!dpy) {
         dpy = XOpenDisplay(NULL);
-        if (dpy) XSetErrorHandler(on_error);
+        if (dpy) prev_handler = XSetErrorHandler(on_error);
     }
     return dpy;
 }
