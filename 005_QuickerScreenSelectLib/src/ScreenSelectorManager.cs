@@ -14,9 +14,6 @@ namespace Quicker.ScreenSelectLib
 		/// 简单遮罩。所有非高亮区域设置半透明的遮罩。
 		/// </summary>
 		Overlay = 0,
-		/// <summary>
-		/// 边框。高亮区域画边框并叠加半透明的颜色，即 Overlay。
-		/// </summary>
 		Border = Overlay,
 		/// <summary>
 		/// 边缘扫描。当鼠标光标隐藏在运动的遮罩下时，有效地突出屏幕上当前鼠标位置的“上、下、左、右”信息。
