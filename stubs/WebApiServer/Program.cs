@@ -1,0 +1,21 @@
+// Replaces: the program's web API server and its helper service (see ApiServer.cs).
+using System;
+using System.Threading;
+
+namespace WebApiServer
+{
+    internal static class Program
+    {
+        private static void Main(string[] args)
+        {
+            var port = args.Length > 0 ? int.Parse(args[0]) : 5080;
+            using (var server = new ApiServer(port))
+            {
+                server.Start();
+                Console.WriteLine("Web API stand-in on " + server.BaseUrl + " (ApiServer = " + server.BaseUrl
+                                  + ", HelperServiceServer = " + server.HelperUrl + "). Ctrl+C stops it.");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+}
