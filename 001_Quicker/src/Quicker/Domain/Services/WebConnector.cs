@@ -45,7 +45,7 @@ namespace Quicker.Domain.Services
         {
             // The trailing slash is trimmed before "/api" is added, so the base URL never ends
             // with '/'. Every endpoint below adds a path that starts with '/'.
-            SERVER = ("https://api.toolbox.example".TrimEnd('/'))+"/api";
+            SERVER = (Properties.Settings.Default.ApiServer.TrimEnd('/'))+"/api";
             _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
             // The client must exist before its timeout can be set. CreateClient assigns _client,
             // and the timeout is then fixed at 25 seconds.
@@ -1144,8 +1144,8 @@ namespace Quicker.Domain.Services
         }
         internal static async Task<ApiResult<string>> BackupActionManually(ActionItem action,string note,bool neverDelete)
         {
-            var result = await BackupAction(action, false, "手动保存", "",
-                            DateTime.UtcNow.AddDays(7)).ConfigureAwait(false);
+            var result = await BackupAction(action, true, "手动保存", note,
+                            neverDelete ? (DateTime?)null : DateTime.UtcNow.AddDays(7)).ConfigureAwait(false);
             return result;
         }
         /// <summary>
@@ -1207,7 +1207,7 @@ namespace Quicker.Domain.Services
         {
             if (urlPath[0] != '/')
                 throw new InvalidDataException("URLPath应该以/开始");
-            const string serverUrl = "https://helperservice.toolbox.example";
+            var serverUrl = Properties.Settings.Default.HelperServiceServer;
             return serverUrl.TrimEnd('/') + urlPath;
         }
         private static async Task<ApiResult<TResult>> PostToHelperServiceAsync<TVm, TResult>(TVm vm, string urlPath)
