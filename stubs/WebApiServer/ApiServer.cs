@@ -39,6 +39,7 @@ namespace WebApiServer
         public DateTime? ProExpireTimeUtc;
         public bool IsDemoUser;
         public DateTime? DemoEndDate;
+        public UserSettings Settings;
     }
 
     public class ApiServer : IDisposable
@@ -275,6 +276,7 @@ namespace WebApiServer
                     ProExpireTimeUtc = user.ProExpireTimeUtc,
                     IsDemoUser = user.IsDemoUser,
                     DemoEndDate = user.DemoEndDate,
+                    Settings = user.Settings,
                 });
             });
             Route("account/sendverifyemail", r =>
@@ -282,8 +284,9 @@ namespace WebApiServer
                 var email = r.Q("email");
                 if (!email.Contains("@"))
                     return Fail<string>("邮箱格式不正确。");
-                // The mail that would carry it: VerifyCodes holds the code.
+                // Instead of a mail: VerifyCodes holds the code, and the console shows it.
                 VerifyCodes[email] = new Random().Next(100000, 1000000).ToString(CultureInfo.InvariantCulture);
+                Console.WriteLine("验证码 " + email + ": " + VerifyCodes[email]);
                 return Ok("验证码已发送。");
             });
             Route("account/register", r =>
@@ -304,6 +307,11 @@ namespace WebApiServer
                 var token = Guid.NewGuid().ToString("N");
                 _tempTokens[token] = (Need(r), DateTime.UtcNow.AddMinutes(5));
                 return Ok(token);
+            });
+            Route("account/savesettings", r =>
+            {
+                Need(r).Settings = r.Json<UserSettings>();
+                return Ok<object>(null);
             });
             Route("account/feedback", r =>
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Quicker.Common.Entities
 {
@@ -10,6 +11,7 @@ namespace Quicker.Common.Entities
         public string Id { get; set; }
         public string Name { get; set; }
         public string ExeName { get; set; }
+        public IList<ActionItem> Actions { get; set; }
         public DateTime UpdateTimeUtc { get; set; }
         public bool IsDeleted { get; set; }
     }

@@ -1,4 +1,5 @@
 using System;
+using Quicker.Common.Entities;
 
 namespace Quicker.Common.Vm.Account
 {
@@ -29,6 +30,10 @@ namespace Quicker.Common.Vm.Account
         public DateTime? ProExpireTimeUtc { get; set; }
         public bool IsDemoUser { get; set; }
         public DateTime? DemoEndDate { get; set; }
+        /// <summary>
+        /// The settings the account last saved to the server.
+        /// </summary>
+        public UserSettings Settings { get; set; }
     }
 
     public class RegisterVm
