@@ -1,7 +1,7 @@
 namespace Quicker.Common.QuickActions
 {
     /// <summary>
-    /// What a quick-run command (or a quick action) does with its data.
+    /// What a quick-run command does.
     /// </summary>
     public enum QuickActionType
     {
