@@ -18,6 +18,18 @@ namespace Quicker.Common.Entities
         public bool HideContextProcessIcon { get; set; }
         public bool DisableOnFullscreenApp { get; set; }
 
+        /// <summary>
+        /// The block list: programs in which the popup does not open.
+        /// </summary>
+        public List<SpecialExeItem> SpecialExeList { get; set; } = new List<SpecialExeItem>();
+
+        public List<QuickRunItem> QuickRunItems { get; set; } = new List<QuickRunItem>();
+
+        /// <summary>
+        /// Null until the context menu page saves its options.
+        /// </summary>
+        public ContextMenuSettings ContextMenuSettings { get; set; }
+
         // Opening the popup
         public bool OpenPopWithMiddleClick { get; set; } = true;
         public bool OpenPopWithXButton1Click { get; set; }
@@ -50,6 +62,11 @@ namespace Quicker.Common.Entities
 
         // Circle menu and gestures
         public bool EnableCircleMenu { get; set; }
+        /// <summary>
+        /// The button that opens the circle menu, as an int of KeyButtonCombination
+        /// (CircleMenuTriggerType names the same values).
+        /// </summary>
+        public int CircleMenuTrigger { get; set; }
         public int GestureTrigger { get; set; }
         public bool GestureHideTrack { get; set; }
         public bool CircleMenuLimitInScreen { get; set; } = true;

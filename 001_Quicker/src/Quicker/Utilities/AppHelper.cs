@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using log4net;
@@ -117,6 +120,41 @@ namespace Quicker.Utilities
         public static bool ValidateNumberInput(TextBox textBox, int min, int max)
         {
             return int.TryParse(textBox.Text?.Trim(), out var value) && value >= min && value <= max;
+        }
+
+        /// <summary>
+        /// The index of the first context button; global buttons count from 0.
+        /// </summary>
+        public const int ContextButtonIndexStart = 100;
+
+        /// <summary>
+        /// Lays out rows x cols toggle buttons of the panel on the canvas, row by row, size
+        /// apart plus margin, each with its index as Tag (global buttons from 0, context ones
+        /// from ContextButtonIndexStart), adds them to buttons by index and passes each to init.
+        /// A button's background is the inherited ActionButton.InvalidButtonColor.
+        /// </summary>
+        public static void CreateToggleButtonsOnCavas(Canvas canvas, int rows, int cols, bool isGlobal, double size,
+            double margin, IDictionary<int, ToggleButton> buttons, Action<ToggleButton> init)
+        {
+            var start = isGlobal ? 0 : ContextButtonIndexStart;
+            for (var row = 0; row < rows; row++)
+            {
+                for (var col = 0; col < cols; col++)
+                {
+                    var index = start + row * cols + col;
+                    var button = new ToggleButton { Width = size, Height = size, Tag = index };
+                    button.SetBinding(Control.BackgroundProperty, new Binding
+                    {
+                        Path = new PropertyPath(View.Controls.ActionButton.InvalidButtonColorProperty),
+                        RelativeSource = RelativeSource.Self
+                    });
+                    Canvas.SetLeft(button, margin + col * (size + margin));
+                    Canvas.SetTop(button, margin + row * (size + margin));
+                    canvas.Children.Add(button);
+                    buttons[index] = button;
+                    init?.Invoke(button);
+                }
+            }
         }
 
         public static string GetAppExePath()

@@ -161,7 +161,7 @@ namespace Quicker.View.ConfigWindowControls
         private void ChkUseSystemProxy_OnClick(object sender, RoutedEventArgs e)
         {
             ConfigHelper.UseSystemProxy = ChkUseSystemProxy.IsChecked == true;
-            AppHelper.UpdateProxySettings();
+            // Left for the merge with the web client (issue 9): WebConnector.UpdateProxySettings();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Quicker.Common.Entities;
 using Quicker.Domain.Extensions;
+using Quicker.Public.Extensions;
 using Quicker.Utilities._3rd;
 
 namespace Quicker.View.ConfigWindowControls

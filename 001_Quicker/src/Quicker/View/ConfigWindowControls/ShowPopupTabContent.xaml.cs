@@ -28,7 +28,7 @@ namespace Quicker.View.ConfigWindowControls
             // below loads unchecked and the panel no longer opens on that gesture.
             if (UserSettings.EnableCircleMenu && UserSettings.OpenPopWithRightPressMove)
             {
-                UserSettings.CircleMenuTrigger = Common.Entities.CircleMenuTriggerType.RightPressMove;
+                UserSettings.CircleMenuTrigger = (int)Common.Entities.CircleMenuTriggerType.RightPressMove;
                 UserSettings.OpenPopWithRightPressMove = false;
             }
 

@@ -60,9 +60,9 @@ namespace Quicker.View.Controls
                     // button.
                     UpdateButtonText(this._buttonsDict[pair.Value]);
                 }
-
-                ChkEnableKeyTriggerWhenPopupByMouse.IsChecked = userSettings.EnableKeyTriggerWhenPopupByMouse;
             }
+
+            ChkEnableKeyTriggerWhenPopupByMouse.IsChecked = userSettings.EnableKeyTriggerWhenPopupByMouse;
         }
 
         public IDictionary<int, int> GetData()
