@@ -14,6 +14,7 @@ namespace Quicker.ScreenSelectLib
 		/// 简单遮罩。所有非高亮区域设置半透明的遮罩。
 		/// </summary>
 		Overlay = 0,
+		Border = Overlay,
 		/// <summary>
 		/// 边缘扫描。当鼠标光标隐藏在运动的遮罩下时，有效地突出屏幕上当前鼠标位置的“上、下、左、右”信息。
 		/// </summary>

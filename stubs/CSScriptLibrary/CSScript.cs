@@ -58,6 +58,9 @@ namespace CSScriptLibrary
                 throw new ArgumentException("The assembly has no file to reference: " + assembly.FullName);
             if (!_references.Contains(location))
                 _references.Add(location);
+            // An assembly built against .NET Standard needs its facade beside it to compile against.
+            if (assembly.GetReferencedAssemblies().Any(n => n.Name == "netstandard"))
+                ReferenceAssemblyByName("netstandard");
             return this;
         }
 
