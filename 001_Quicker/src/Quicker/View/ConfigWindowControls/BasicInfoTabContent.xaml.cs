@@ -6,6 +6,7 @@ using System.Windows.Documents;
 using log4net;
 using Microsoft.Win32;
 using Quicker.Common.Entities;
+using Quicker.Domain.Services;
 using Quicker.Utilities;
 
 namespace Quicker.View.ConfigWindowControls
@@ -161,7 +162,7 @@ namespace Quicker.View.ConfigWindowControls
         private void ChkUseSystemProxy_OnClick(object sender, RoutedEventArgs e)
         {
             ConfigHelper.UseSystemProxy = ChkUseSystemProxy.IsChecked == true;
-            // Left for the merge with the web client (issue 9): WebConnector.UpdateProxySettings();
+            WebConnector.UpdateProxySettings();
         }
     }
 }
