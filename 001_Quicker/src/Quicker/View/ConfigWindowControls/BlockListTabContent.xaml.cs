@@ -237,7 +237,9 @@ namespace Quicker.View.ConfigWindowControls
             try
             {
                 Cursor = Cursors.Arrow;
-                var exe = NativeMethods.GetHoveringExe(false);
+                // The list holds file names ("x.exe"), as the menu adds them; GetHoveringExe(false)
+                // gives the process name without ".exe".
+                var exe = Path.GetFileName(NativeMethods.GetHoveringExe(true));
 
                 if (string.IsNullOrEmpty(exe))
                 {
