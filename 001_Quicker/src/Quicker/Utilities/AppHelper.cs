@@ -3,9 +3,11 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using log4net;
+using Quicker.Domain.Actions.X;
 
 namespace Quicker.Utilities
 {
@@ -153,6 +155,30 @@ namespace Quicker.Utilities
                 ShowWarning("打开失败：" + urlOrFile + "\n" + ex.Message, false);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// An image built into the app, by its path in the project ("/Assets/var.png").
+        /// </summary>
+        public static ImageSource GetResourceImage(string path)
+        {
+            return new BitmapImage(new Uri("pack://application:,,,/Quicker;component" + path, UriKind.Absolute));
+        }
+
+        /// <summary>
+        /// A 16x16 square in the colour of the variable type.
+        /// </summary>
+        public static ImageSource GetVarTypeIcon(VarType type)
+        {
+            Color color = type == VarType.Text ? Colors.SteelBlue
+                : type == VarType.Boolean ? Colors.SeaGreen
+                : type == VarType.Enum ? Colors.DarkOrange
+                : type == VarType.Form ? Colors.MediumPurple
+                : Colors.Gray;
+            var image = new DrawingImage(new GeometryDrawing(new SolidColorBrush(color), null,
+                new RectangleGeometry(new Rect(0, 0, 16, 16), 3, 3)));
+            image.Freeze();
+            return image;
         }
     }
 }

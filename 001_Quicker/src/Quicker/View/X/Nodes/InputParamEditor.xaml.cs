@@ -107,6 +107,9 @@ namespace Quicker.View.X.Nodes
                     TxtEditor.HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden;
                     TxtEditor.WordWrap = false;
                     TxtEditor.PreviewKeyDown += TextAreaOnPreviewKeyDownForSingleLineMode;
+                    CommandBinding pasteCommandBinding = new CommandBinding(ApplicationCommands.Paste);
+                    pasteCommandBinding.PreviewCanExecute += pasteCommandBinding_PreviewCanExecute;
+                    TxtEditor.CommandBindings.Add(pasteCommandBinding);
                 }
                 // The highlighting definition is stored as a string resource and read through a
                 // Unicode byte stream, since the XSHD loader needs an XmlReader.
@@ -680,7 +683,7 @@ namespace Quicker.View.X.Nodes
             CodeEditorWindow wnd = new CodeEditorWindow(_variables);
             wnd.Text = GetTextValue();
             wnd.Owner = Window.GetWindow(this);
-            wnd.ShowDialog();
+            if (wnd.ShowDialog() != true) return;
             //选择所有文本
             TxtEditor.SelectAll();
 
@@ -730,6 +733,34 @@ namespace Quicker.View.X.Nodes
 
 
         private FileSystemWatcher _fileSystemWatcher;
+
+        /// <summary>
+        ///     把文本写入临时文件并用关联的编辑器打开，文件保存后读回编辑框
+        /// </summary>
+        private void EditInExternalEditor()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "quicker_param_" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(file, GetTextValue(), Encoding.UTF8);
+            _fileSystemWatcher?.Dispose();
+            _fileSystemWatcher = new FileSystemWatcher(Path.GetDirectoryName(file), Path.GetFileName(file));
+            // Editors that save through a new file and a rename raise Created or Renamed instead of Changed.
+            FileSystemEventHandler onSaved = (s, e) => Dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    TxtEditor.Text = ReadTextFile(file);
+                }
+                catch (IOException)
+                {
+                    // Still being written: the next event reads it.
+                }
+            }));
+            _fileSystemWatcher.Changed += onSaved;
+            _fileSystemWatcher.Created += onSaved;
+            _fileSystemWatcher.Renamed += (s, e) => onSaved(s, e);
+            _fileSystemWatcher.EnableRaisingEvents = true;
+            AppHelper.TryOpenUrlOrFile(file);
+        }
 
 
     }
