@@ -19,6 +19,7 @@ namespace ICSharpCode.AvalonEdit
         public TextEditor()
         {
             Focusable = false;
+            IsTabStop = false;
             TextArea = new TextArea();
             // The editor's context menu is the text area's, so it replaces the text box's own.
             TextArea.SetBinding(ContextMenuProperty, new Binding(nameof(ContextMenu)) { Source = this });
