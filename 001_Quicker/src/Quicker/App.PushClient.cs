@@ -1,5 +1,6 @@
 using Quicker.Domain;
 using Quicker.Domain.Connect;
+using Quicker.Domain.Network;
 
 namespace Quicker
 {
@@ -14,7 +15,7 @@ namespace Quicker
         partial void StartPushClient()
         {
             _connectionClientMgr = new ConnectionClientMgr(new TokenContext()) { IsDisabled = false };
-            _connectionClientMgr.Start(new ConnectionServerInfo { Url = Properties.Settings.Default.PushGatewayServer });
+            _connectionClientMgr.Start(new ConnectionServerInfo { Url = Quicker.Properties.Settings.Default.PushGatewayServer });
         }
 
         partial void StopPushClient()

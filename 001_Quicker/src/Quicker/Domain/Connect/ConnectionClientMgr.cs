@@ -1,5 +1,6 @@
-using ConnectGateV2.Connect.Protocol.Msg;
-using ConnectGateV2.Connect.Protocol.Push;
+using Quicker.Common.Connect.Protocol.Msg;
+using Quicker.Connection.Connect.Protocol;
+using Quicker.Connection.Connect.Protocol.Msg;
 using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -54,6 +55,7 @@ namespace Quicker.Domain.Connect
 
         private Timer _reconnectTimer;
         private int _retryConnectCount = 0;
+        private ConnectionServerInfo _serverInfo = new ConnectionServerInfo();
 
         private void SetupWebsocket()
         {
@@ -61,13 +63,14 @@ namespace Quicker.Domain.Connect
             {
                 ReleaseSocket(_socket);
             }
-            _socket = new WebSocket("wss://connect.pushgate.example:2255/ws");
+            _socket = new WebSocket(_serverInfo.Url);
 
             _socket.SetCookie(new Cookie("token", _tokenContext.GetToken()));
-            _socket.SetCookie(new Cookie("device", System.Environment.MachineName.UrlEncode()));
+            _socket.SetCookie(new Cookie("device", CommonExtensions.UrlEncode(System.Environment.MachineName)));
             _socket.SetCookie(new Cookie("deviceNote", ""));
             _socket.SetCookie(new Cookie("deviceType", 1.ToString()));
-            _socket.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
+            if (_socket.IsSecure)
+                _socket.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
 
             // Event Handlers
             _socket.OnClose += SocketOnOnClose;
@@ -91,7 +94,7 @@ namespace Quicker.Domain.Connect
             }
 
 
-            if (Status == ClientStatus.Connecting || _socket.IsConnected) return;
+            if (Status == ClientStatus.Connecting || IsConnected()) return;
 
             _retryConnectCount++;
 
@@ -109,13 +112,13 @@ namespace Quicker.Domain.Connect
 
         private void ReleaseSocket(WebSocket socket)
         {
-            if (_socket != null)
+            if (socket != null)
             {
                 socket.OnClose -= SocketOnOnClose;
                 socket.OnError -= SocketOnOnError;
                 socket.OnMessage -= SocketOnOnMessage;
                 socket.OnOpen -= SocketOnOnOpen;
-                if (socket.IsConnected)
+                if (socket.ReadyState == WebSocketState.Open)
                 {
                     try
                     {
@@ -144,19 +147,19 @@ namespace Quicker.Domain.Connect
             if (e.IsText)
             {
                 var msgObj = JObject.Parse(e.Data);
-                MessageTypes messageType = (MessageTypes)msgObj["MessageType"];
+                int messageType = (int)msgObj["MessageType"];
                 switch (messageType)
                 {
-                    case MessageTypes.PushData:
+                    case MessageTypes.MSG_PUSH_DATA:
                         ProcessPushDataMessage(msgObj);
                         break;
-                    case MessageTypes.OperationResult:
+                    case MessageTypes.MSG_OPERATION_RESULT:
                         ProcessOperationResultMessage(msgObj);
                         break;
-                    case MessageTypes.UpdateDevices:
+                    case MessageTypes.MSG_UPDATE_DEVICES:
                         ProcessDeviceUpdatesMessage(msgObj);
                         break;
-                    case (MessageTypes)103:
+                    case MessageTypes.MSG_REQUEST_SYNC:
                         AppState.DataService.TriggerSync();
                         break;
                 }
@@ -179,7 +182,7 @@ namespace Quicker.Domain.Connect
 
         public void NotifyOtherMachineSync()
         {
-            if (_socket != null && _socket.IsConnected)
+            if (IsConnected())
             {
                 SendMessage(new RequestSyncMessage());
             }
@@ -188,7 +191,7 @@ namespace Quicker.Domain.Connect
 
         public void RequestActive()
         {
-            if (_socket != null && _socket.IsConnected)
+            if (IsConnected())
             {
                 var msgObj = new RequestActiveMessage();
                 SendMessage(msgObj);
@@ -228,7 +231,7 @@ namespace Quicker.Domain.Connect
                 ReplyTo = msgData.Serial,
                 Data = "",
                 IsSuccess = true,
-                MessageType = (int)MessageTypes.PushDataResponse
+                MessageType = MessageTypes.MSG_PUSH_DATA_RESPONSE
             };
             string strOperation = msgData.Operation?.ToUpperInvariant();
             if (string.IsNullOrEmpty(strOperation))
@@ -347,18 +350,18 @@ namespace Quicker.Domain.Connect
 
         private void StopTimer()
         {
-            _reconnectTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            _reconnectTimer?.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
 
         private bool IsConnected()
         {
-            return _socket != null && _socket.IsConnected;
+            return _socket != null && _socket.ReadyState == WebSocketState.Open;
         }
 
         private void SetTimerConnectionDetectMode()
         {
-            _reconnectTimer.Change(TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(30));
+            _reconnectTimer?.Change(TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(30));
         }
 
         private void ScheduleReconnect()
@@ -380,13 +383,14 @@ namespace Quicker.Domain.Connect
                 //大于5分钟则设为5分钟
                 intervalMs = 1000 * 60 * 5;
             }
-            _reconnectTimer.Change(intervalMs, Timeout.Infinite);
+            _reconnectTimer?.Change(intervalMs, Timeout.Infinite);
             ChangeStatus(ClientStatus.NotConnected, "未连接，等待重试...");
         }
 
         public void Start(ConnectionServerInfo serverInfo)
         {
-            _logger.Info("开始连接服务器：wss://connect.pushgate.example:2255/ws");
+            _serverInfo = serverInfo;
+            _logger.Info("开始连接服务器：" + serverInfo.Url);
             _retryConnectCount = 0;
             IsDisabled = false;
             if (_reconnectTimer == null)

@@ -159,6 +159,11 @@ namespace Quicker.Domain.Services
 
         public bool IsDemoUser => _isDemoUser;
 
+        /// <summary>
+        /// Token of the signed-in account, as the sign-in answered it; null when not signed in.
+        /// </summary>
+        public string AccountToken { get; set; }
+
         public DateTime GetDemoEndDate()
         {
             return _demoEndDate;

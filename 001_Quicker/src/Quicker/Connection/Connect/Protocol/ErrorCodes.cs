@@ -27,6 +27,10 @@ namespace Quicker.Connection.Connect.Protocol
         /// </summary>
         public const int MSG_PUSH_REQUEST = 3;
         /// <summary>
+        /// C2S: 对推送数据的响应，服务器转发给推送的发送方
+        /// </summary>
+        public const int MSG_PUSH_DATA_RESPONSE = 4;
+        /// <summary>
         /// Server to Client，操作结果返回
         /// </summary>
         public const int MSG_OPERATION_RESULT = 1001;
@@ -43,6 +47,10 @@ namespace Quicker.Connection.Connect.Protocol
         /// client to server 要求发起一次同步
         /// </summary>
         public const int MSG_REQUEST_SYNC = 103;
+        /// <summary>
+        /// S2C: 用户各设备的状态（哪个设备是活动的）
+        /// </summary>
+        public const int MSG_UPDATE_DEVICES = 104;
     }
     /// <summary>
     /// String values for the Operation field of pushed messages; the peer matches on these exact

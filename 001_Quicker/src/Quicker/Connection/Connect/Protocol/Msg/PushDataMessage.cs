@@ -42,6 +42,10 @@ namespace Quicker.Connection.Connect.Protocol.Msg
         /// 数据，可能会很长
         /// </summary>
         public string Data { get; set; }
+        /// <summary>
+        /// 是否等待接收方返回结果（PushDataResponse）
+        /// </summary>
+        public bool WaitResponse { get; set; }
 
         public PushDataMessage()
         {
