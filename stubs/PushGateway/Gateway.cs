@@ -91,7 +91,7 @@ namespace PushGateway
                 if (copy["SendTime"] == null) copy["SendTime"] = DateTime.UtcNow;
                 Relay(copy, target, null, 0, reply);
             }
-            if (!(bool?)message["WaitResponse"] ?? true) reply.TrySetResult(null);
+            if (!((bool?)message["WaitResponse"] ?? false)) reply.TrySetResult(null);
             return reply.Task;
         }
 
