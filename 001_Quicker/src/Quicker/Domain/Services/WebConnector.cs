@@ -2,6 +2,7 @@ using log4net;
 using Newtonsoft.Json;
 using Quicker.Common;
 using Quicker.Common.Entities;
+using Quicker.Common.QuickActions;
 using Quicker.Common.Vm;
 using Quicker.Common.Vm.Account;
 using Quicker.Common.Vm.Backup;
