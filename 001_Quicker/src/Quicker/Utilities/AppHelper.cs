@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using log4net;
+using Quicker.Domain.Actions.X;
 
 namespace Quicker.Utilities
 {
@@ -119,6 +124,41 @@ namespace Quicker.Utilities
             return int.TryParse(textBox.Text?.Trim(), out var value) && value >= min && value <= max;
         }
 
+        /// <summary>
+        /// The index of the first context button; global buttons count from 0.
+        /// </summary>
+        public const int ContextButtonIndexStart = 100;
+
+        /// <summary>
+        /// Lays out rows x cols toggle buttons of the panel on the canvas, row by row, size
+        /// apart plus margin, each with its index as Tag (global buttons from 0, context ones
+        /// from ContextButtonIndexStart), adds them to buttons by index and passes each to init.
+        /// A button's background is the inherited ActionButton.InvalidButtonColor.
+        /// </summary>
+        public static void CreateToggleButtonsOnCavas(Canvas canvas, int rows, int cols, bool isGlobal, double size,
+            double margin, IDictionary<int, ToggleButton> buttons, Action<ToggleButton> init)
+        {
+            var start = isGlobal ? 0 : ContextButtonIndexStart;
+            for (var row = 0; row < rows; row++)
+            {
+                for (var col = 0; col < cols; col++)
+                {
+                    var index = start + row * cols + col;
+                    var button = new ToggleButton { Width = size, Height = size, Tag = index };
+                    button.SetBinding(Control.BackgroundProperty, new Binding
+                    {
+                        Path = new PropertyPath(View.Controls.ActionButton.InvalidButtonColorProperty),
+                        RelativeSource = RelativeSource.Self
+                    });
+                    Canvas.SetLeft(button, margin + col * (size + margin));
+                    Canvas.SetTop(button, margin + row * (size + margin));
+                    canvas.Children.Add(button);
+                    buttons[index] = button;
+                    init?.Invoke(button);
+                }
+            }
+        }
+
         public static string GetAppExePath()
         {
             return (Assembly.GetEntryAssembly() ?? typeof(AppHelper).Assembly).Location;
@@ -153,6 +193,30 @@ namespace Quicker.Utilities
                 ShowWarning("打开失败：" + urlOrFile + "\n" + ex.Message, false);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// An image built into the app, by its path in the project ("/Assets/var.png").
+        /// </summary>
+        public static ImageSource GetResourceImage(string path)
+        {
+            return new BitmapImage(new Uri("pack://application:,,,/Quicker;component" + path, UriKind.Absolute));
+        }
+
+        /// <summary>
+        /// A 16x16 square in the colour of the variable type.
+        /// </summary>
+        public static ImageSource GetVarTypeIcon(VarType type)
+        {
+            Color color = type == VarType.Text ? Colors.SteelBlue
+                : type == VarType.Boolean ? Colors.SeaGreen
+                : type == VarType.Enum ? Colors.DarkOrange
+                : type == VarType.Form ? Colors.MediumPurple
+                : Colors.Gray;
+            var image = new DrawingImage(new GeometryDrawing(new SolidColorBrush(color), null,
+                new RectangleGeometry(new Rect(0, 0, 16, 16), 3, 3)));
+            image.Freeze();
+            return image;
         }
     }
 }
