@@ -65,11 +65,12 @@ namespace Quicker.Utilities.Win32
         }
 
         /// <summary>
-        /// The program of the window under the mouse cursor.
+        /// The program of the window under the mouse cursor: its file name ("x.exe"), or its full path.
         /// </summary>
         public static string GetHoveringExe(bool fullPath)
         {
-            return GetCursorPos(out var pt) ? GetWindowExe(WindowFromPoint(pt), fullPath) : null;
+            var path = GetCursorPos(out var pt) ? GetWindowExe(WindowFromPoint(pt), true) : null;
+            return fullPath || path == null ? path : System.IO.Path.GetFileName(path);
         }
     }
 }

@@ -237,9 +237,7 @@ namespace Quicker.View.ConfigWindowControls
             try
             {
                 Cursor = Cursors.Arrow;
-                // The list holds file names ("x.exe"), as the menu adds them; GetHoveringExe(false)
-                // gives the process name without ".exe".
-                var exe = Path.GetFileName(NativeMethods.GetHoveringExe(true));
+                var exe = NativeMethods.GetHoveringExe(false);
 
                 if (string.IsNullOrEmpty(exe))
                 {
