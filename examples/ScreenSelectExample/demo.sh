@@ -6,7 +6,7 @@ set -e
 cd "$(dirname "$0")"
 if [ -z "$SCREEN_SELECT_DEMO" ]; then
   dotnet build -v q -nologo ScreenSelectExample.csproj >/dev/null
-  SCREEN_SELECT_DEMO=1 exec xvfb-run -a "$0" "$@"
+  SCREEN_SELECT_DEMO=1 exec xvfb-run -a "$PWD/$(basename "$0")" "$@"
 fi
 xlogo -bw 5 -geometry 200x150+300+200 2>/dev/null & xlogo_pid=$!
 xcalc -geometry +700+100 2>/dev/null & xcalc_pid=$!
