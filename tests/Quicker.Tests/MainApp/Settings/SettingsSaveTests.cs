@@ -41,7 +41,7 @@ namespace Quicker.Tests.MainApp.Settings
         }
 
         [Fact]
-        public void SaveAll_StopsAtTheFirstRefusingPageWithoutStoringOrAnnouncing()
+        public void SaveAll_StopsAtTheFirstRefusingPageWithoutChangingStoringOrAnnouncing()
         {
             var ran = new List<int>();
             var refused = SettingsSaver.SaveAll(_data, _hub, this, new List<Func<UserSettings, bool>>
@@ -53,6 +53,7 @@ namespace Quicker.Tests.MainApp.Settings
 
             Assert.Equal(1, refused);
             Assert.Equal(new[] { 0, 1 }, ran);
+            Assert.True(_data.Settings.OpenPopWithMiddleClick);
             Assert.False(File.Exists(Path.Combine(_folder, "settings.json")));
             Assert.Empty(_announced);
         }
