@@ -3,7 +3,9 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Quicker.Domain;
+using Quicker.Domain.Connect;
 using Quicker.Domain.Messages;
+using Quicker.Domain.Network;
 using Quicker.Domain.Services;
 using Quicker.Utilities;
 using Quicker.Utilities._3rd;
@@ -15,15 +17,17 @@ namespace Quicker
 {
     /// <summary>
     /// The app start: creates the services and the main window, registers the hotkeys on the
-    /// window's handle, follows the foreground program, starts the push client and offers the
-    /// app's windows in a tray icon menu. Exit stops the push client and releases the hotkeys.
+    /// window's handle, follows the foreground program, offers the app's windows in a tray icon
+    /// menu, signs in with the account of the settings and starts the push client. Exit stops the
+    /// push client and releases the hotkeys.
     /// </summary>
-    public partial class App : Application
+    public class App : Application
     {
         private HotKeyMgr _hotKeyMgr;
         private PopupWindow _mainWindow;
         private TrayMenu _tray;
         private DispatcherTimer _foregroundTimer;
+        private ConnectionClientMgr _connectionClientMgr;
 
         [STAThread]
         public static void Main()
@@ -32,7 +36,7 @@ namespace Quicker
             app.Run();
         }
 
-        protected override void OnStartup(StartupEventArgs e)
+        protected override async void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
             log4net.Config.BasicConfigurator.Configure();
@@ -60,7 +64,6 @@ namespace Quicker
             new WindowInteropHelper(_mainWindow).EnsureHandle();
 
             StartForegroundWatcher(hub);
-            StartPushClient();
 
             _tray = new TrayMenu("面板", () => _mainWindow.ShowPopup(false));
             _tray.Add("打开面板", () => _mainWindow.ShowPopup(false));
@@ -73,6 +76,11 @@ namespace Quicker
             _tray.Add("暂停/恢复弹出", appServer.TogglePause);
             _tray.Add("停止运行中的功能", appServer.StopAllRunningAction);
             _tray.Add("退出", Shutdown);
+
+            // The push client connects with the signed-in account's token.
+            await dataService.SignInAsync();
+            _connectionClientMgr = new ConnectionClientMgr(new TokenContext()) { IsDisabled = false };
+            _connectionClientMgr.Start(new ConnectionServerInfo { Url = Quicker.Properties.Settings.Default.PushGatewayServer });
         }
 
         /// <summary>
@@ -92,14 +100,10 @@ namespace Quicker
             _foregroundTimer.Start();
         }
 
-        partial void StartPushClient();
-
-        partial void StopPushClient();
-
         protected override void OnExit(ExitEventArgs e)
         {
             _foregroundTimer?.Stop();
-            StopPushClient();
+            _connectionClientMgr?.Stop();
             _hotKeyMgr?.ReleaseHotKeys();
             _tray?.Dispose();
             if (_mainWindow != null)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Newtonsoft.Json;
 using Quicker.Common;
 using Quicker.Domain;
@@ -112,21 +111,6 @@ namespace Quicker.Tests.MainApp
             var key = loaded.GetPowerKeys()[4];
             Assert.True(key.IsEnabled && key.KeepOriginKeyFunc);
             Assert.Equal("Fail", loaded.GetActionById("a2").Title);
-        }
-
-        [Fact]
-        public void TriggerSync_FinishesAndTheAccountIsNotPaidUntilSignInSaysSo()
-        {
-            using (var done = new ManualResetEventSlim())
-            {
-                _data.SyncCompleted += (s, e) => done.Set();
-                _data.TriggerSync();
-                Assert.True(done.Wait(5000));
-            }
-            Assert.NotNull(_data.LastSyncTime);
-            Assert.True(File.Exists(Path.Combine(_folder, "settings.json")));
-            Assert.False(_data.IsProNow);
-            Assert.False(_data.IsDemoUser);
         }
     }
 }

@@ -27,26 +27,27 @@ namespace Quicker.Tests.Web
             server.Start();
             Properties.Settings.Default.ApiServer = server.BaseUrl;
             Properties.Settings.Default.HelperServiceServer = server.HelperUrl;
-            if (AppState.DataService == null)
-                AppState.DataService = new DataService(Path.Combine(Path.GetTempPath(), "web-tests-" + port));
             return server;
         });
 
         public static ApiServer Server => _server.Value;
 
         /// <summary>
-        /// A new account (its paid or demo state set by the test's own call), signed in as the app
-        /// does it: the token onto the client, the account state into the data service.
+        /// A new account (its paid or demo state set by the test's own call), set into the app
+        /// settings and signed in by the app's data service (a new one when none is set) as the
+        /// start does it.
         /// </summary>
         public static async Task<AuthenticateResult2> SignIn(bool isPro = false, bool isDemo = false)
         {
             var name = "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
             Server.Accounts[name] = new Account { UserName = name, Password = "pw", IsPro = isPro, IsDemoUser = isDemo };
-            var result = await WebConnector.Authenticate2(name, "pw", null);
-            Assert.True(result.IsSuccess, result.Message);
-            WebConnector.SetToken(result.Data.Token);
-            AppState.DataService.SetAccountState(result.Data.IsPro, result.Data.IsDemoUser, result.Data.DemoEndDate ?? DateTime.MinValue);
-            return result.Data;
+            Properties.Settings.Default.AccountUserName = name;
+            Properties.Settings.Default.AccountPassword = "pw";
+            if (AppState.DataService == null)
+                AppState.DataService = new DataService(Path.Combine(Path.GetTempPath(), "web-tests"));
+            var result = await AppState.DataService.SignInAsync();
+            Assert.NotNull(result);
+            return result;
         }
     }
 

@@ -52,5 +52,24 @@ namespace Quicker.Properties
             get => (string)this[nameof(PushGatewayServer)];
             set => this[nameof(PushGatewayServer)] = value;
         }
+
+        /// <summary>
+        /// The account the start signs in with; empty = signed out.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string AccountUserName
+        {
+            get => (string)this[nameof(AccountUserName)];
+            set => this[nameof(AccountUserName)] = value;
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string AccountPassword
+        {
+            get => (string)this[nameof(AccountPassword)];
+            set => this[nameof(AccountPassword)] = value;
+        }
     }
 }

@@ -2,17 +2,20 @@ using System.Linq;
 using System.Windows;
 using Quicker.Domain;
 using Quicker.Domain.Actions.Runtime;
+using Quicker.Domain.Messages;
 using Quicker.Domain.Services;
 using Quicker.Settings.Code;
 using Quicker.Utilities;
+using Quicker.View.LeftButton;
+using Quicker.View.PowerKeys;
+using Quicker.View.Settings;
 
 namespace Quicker.View
 {
     /// <summary>
-    /// Opens the app's windows. The settings window, the power-key manager and the left-button
-    /// manager come with their own files, which implement the partial methods below.
+    /// Opens the app's windows.
     /// </summary>
-    public static partial class AppWindowManager
+    public static class AppWindowManager
     {
         /// <summary>
         /// Opens the settings window on the given page, else on the page last shown.
@@ -21,24 +24,34 @@ namespace Quicker.View
         {
             var target = page ?? AppRunningState.LastSettingPage ?? SettingPageId.BasicInfo;
             AppRunningState.LastSettingPage = target;
-            AppHelper.RunOnUiThread(false, () => OpenSettingsWindow(target));
+            AppHelper.RunOnUiThread(false, () => SettingsWindow.ShowOnPage(target));
         }
 
         public static void ShowPowerKeysWindow()
         {
-            AppHelper.RunOnUiThread(false, () => OpenPowerKeysWindow());
+            AppHelper.RunOnUiThread(false, () => new PowerKeysManageWindow(AppState.DataService).Show());
         }
 
+        /// <summary>
+        /// Opens the left-button manager; its saved set is stored and enabled.
+        /// </summary>
         public static void ShowLeftButtonPlusWindow()
         {
-            AppHelper.RunOnUiThread(false, () => OpenLeftButtonPlusWindow());
+            AppHelper.RunOnUiThread(false, () =>
+            {
+                var win = new LeftButtonPlusManagementWindow();
+                win.Closed += (s, e) =>
+                {
+                    if (win.WindowResult != true) return;
+                    var data = AppState.DataService;
+                    data.SaveLeftButtonPlusActions(win.GetResultActions());
+                    data.Settings.EnableLeftButtonPlus = win.IsLeftButtonPlusEnabled;
+                    data.TriggerSaveSettings();
+                    AppState.Hub.NotifyUserSettingsChange(win);
+                };
+                win.Show();
+            });
         }
-
-        static partial void OpenSettingsWindow(SettingPageId page);
-
-        static partial void OpenPowerKeysWindow();
-
-        static partial void OpenLeftButtonPlusWindow();
 
         /// <summary>
         /// Plain stand-in for the search window: the stored actions filtered by their title;
@@ -70,7 +83,7 @@ namespace Quicker.View
                 var failed = AppState.HotkeyMgr?.FailedHotkeys.ToList();
                 var header = $"当前程序：{AppState.CurrentProcessName}\n"
                              + $"运行中的功能：{AppState.AppServer.RunningActionCount}\n"
-                             + $"上次同步：{(data.LastSyncTime?.ToString("yyyy-MM-dd HH:mm:ss") ?? "无")}\n"
+                             + $"上次同步：{(data.LastSyncTimeUtc?.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") ?? "无")}\n"
                              + (failed != null && failed.Count > 0 ? "注册失败的快捷键：" + string.Join("，", failed) : "");
                 var window = ActionListWindow.Create("仪表盘", data.GetActions(), action =>
                     AppState.AppServer.ExecuteActionByIdOrName(action.Id, null, false, false, true, string.Empty, ActionTrigger.Click),

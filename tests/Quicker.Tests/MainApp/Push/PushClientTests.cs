@@ -10,10 +10,13 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PushGateway;
 using Quicker.Common;
+using Quicker.Common.Entities;
+using Quicker.Common.Vm.Sync.V4;
 using Quicker.Domain;
 using Quicker.Domain.Connect;
 using Quicker.Domain.Network;
 using Quicker.Domain.Services;
+using Quicker.Tests.Web;
 using Quicker.Utilities._3rd;
 using WebSocketSharp;
 using Xunit;
@@ -27,13 +30,14 @@ namespace Quicker.Tests.MainApp.Push
 
     /// <summary>
     /// The push client against the gateway stand-in, hosted in-process on a free port of
-    /// 127.0.0.1; the app's data service and app server are set into AppState as the start does.
+    /// 127.0.0.1; the app's data service and app server are set into AppState and signed in to
+    /// the web API stand-in as the start does.
     /// </summary>
     [Collection("PushGateway")]
     public class PushClientTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "push-" + Guid.NewGuid().ToString("N"));
-        private readonly string _token = Guid.NewGuid().ToString("N");
+        private readonly string _token;
         private readonly DataService _oldData = AppState.DataService;
         private readonly AppServer _oldServer = AppState.AppServer;
         private readonly List<IDisposable> _cleanup = new List<IDisposable>();
@@ -48,10 +52,12 @@ namespace Quicker.Tests.MainApp.Push
                 new ActionItem { Id = "a1", Title = "Echo", Data = "/bin/cat" },
                 new ActionItem { Id = "a2", Title = "Fail", Data = "/bin/sh -c \"echo oops >&2; exit 3\"" },
             }));
-            _data = new DataService(_folder) { AccountToken = _token };
+            _data = new DataService(_folder);
             _data.LoadData();
             var popupState = new PopupState();
             AppState.DataService = _data;
+            WebApi.SignIn().GetAwaiter().GetResult();
+            _token = _data.AccountToken;
             AppState.AppServer = new AppServer(_data, new TinyMessengerHub(), popupState, new PopupMgr(_data, popupState));
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -81,8 +87,9 @@ namespace Quicker.Tests.MainApp.Push
             var mgr = new ConnectionClientMgr(new TokenContext());
             if (statuses != null) mgr.StatusChanged += (s, e) => { lock (statuses) statuses.Add(e.Status); };
             _cleanup.Add(new Stopper(mgr.Stop));
+            var devices = _gateway.Devices.Count;
             mgr.Start(new ConnectionServerInfo { Url = _gateway.Url });
-            WaitFor(() => mgr.Status == ClientStatus.Connected);
+            WaitFor(() => mgr.Status == ClientStatus.Connected && _gateway.Devices.Count > devices);
             return mgr;
         }
 
@@ -130,15 +137,25 @@ namespace Quicker.Tests.MainApp.Push
         }
 
         [Fact]
-        public void Connect_BeforeStartUsesTheSettingsAddress_AndTheGatewayRefusesADeviceWithoutToken()
+        public void SignedIn_TheTokenIsOnTheWebClientAndTheGatewayCookie_AWrongPasswordStaysSignedOutAndIsRefused()
         {
             var mgr = new ConnectionClientMgr(new TokenContext());
             _cleanup.Add(new Stopper(mgr.Stop));
             mgr.Connect();
-            WaitFor(() => mgr.Status == ClientStatus.Connected);
+            WaitFor(() => mgr.Status == ClientStatus.Connected && _gateway.Devices.Count == 1);
+            Assert.Equal(_token, _gateway.Devices.Single().Token);
+            Assert.Equal(_token, WebConnector.GetClient().DefaultRequestHeaders.Authorization.Parameter);
             mgr.Stop();
 
-            _data.AccountToken = null;
+            var signedOut = new DataService(_folder);
+            AppState.DataService = signedOut;
+            WebApi.Server.Accounts[Properties.Settings.Default.AccountUserName].IsPro = true;
+            Properties.Settings.Default.AccountPassword = "wrong";
+            Assert.Null(signedOut.SignInAsync().Result);
+            Assert.Null(signedOut.AccountToken);
+            Assert.False(signedOut.IsProNow);
+            signedOut.TriggerSync().Wait();
+            Assert.Null(signedOut.LastSyncTimeUtc);
             var refused = new ConnectionClientMgr(new TokenContext());
             var statuses = new List<ClientStatus>();
             refused.StatusChanged += (s, e) => { lock (statuses) statuses.Add(e.Status); };
@@ -150,14 +167,28 @@ namespace Quicker.Tests.MainApp.Push
         }
 
         [Fact]
-        public void PushedOperations_StartSyncRunActionsAndAnswerWithResultOrError()
+        public void StartSyncPush_TheWebApiHoldsTheLocalActionsAndTheAccountsOtherActionsComeBack()
+        {
+            // Another device of the account synced before: a changed a1 and a new b1.
+            WebConnector.DoSync4Async(new SyncVm4 { Profiles = new List<ActionProfile> { new ActionProfile { Id = "PHONE", Actions = new List<ActionItem>
+            {
+                new ActionItem { Id = "a1", Title = "Echo2", Data = "/bin/cat" },
+                new ActionItem { Id = "b1", Title = "FromPhone", Data = "/bin/cat" },
+            } } } }).Wait();
+            StartClient();
+            Assert.Null(PushToApp(new { Operation = "START_SYNC" }));
+            WaitFor(() => _data.LastSyncTimeUtc != null);
+
+            var held = WebConnector.DoSync4Async(new SyncVm4()).Result.Data.Profiles.Single(x => x.Id == Environment.MachineName);
+            Assert.Equal(new[] { "a1:Echo", "a2:Fail" }, held.Actions.Select(x => x.Id + ":" + x.Title));
+            var stored = JsonConvert.DeserializeObject<List<ActionItem>>(File.ReadAllText(Path.Combine(_folder, "actions.json")));
+            Assert.Equal(new[] { "a1:Echo2", "a2:Fail", "b1:FromPhone" }, stored.Select(x => x.Id + ":" + x.Title));
+        }
+
+        [Fact]
+        public void PushedActions_RunAndAnswerWithResultOrError()
         {
             StartClient();
-            var synced = new ManualResetEventSlim();
-            _data.SyncCompleted += (s, e) => synced.Set();
-            Assert.Null(PushToApp(new { Operation = "START_SYNC" }));
-            Assert.True(synced.Wait(TimeSpan.FromSeconds(10)));
-
             var resp = PushToApp(new { Operation = "action", Action = "Echo", Data = "你好", WaitResponse = true });
             Assert.Equal(Gateway.PushDataResponse, (int)resp["MessageType"]);
             Assert.Equal("你好", (string)resp["Data"]);
@@ -200,16 +231,14 @@ namespace Quicker.Tests.MainApp.Push
             var sender = StartClient();
             var (_, phoneReceived) = ConnectPhone();
             var (_, strangerReceived) = ConnectPhone("another user");
-            var synced = new ManualResetEventSlim();
-            _data.SyncCompleted += (s, e) => synced.Set();
             sender.NotifyOtherMachineSync();
             Assert.True(phoneReceived.TryTake(out var msg, TimeSpan.FromSeconds(10)));
             Assert.Equal(103, (int)msg["MessageType"]);
-            Assert.False(synced.Wait(500));
+            Assert.False(SpinWait.SpinUntil(() => _data.LastSyncTimeUtc != null, 500));
 
             StartClient();
             sender.NotifyOtherMachineSync();
-            Assert.True(synced.Wait(TimeSpan.FromSeconds(10)));
+            WaitFor(() => _data.LastSyncTimeUtc != null);
             Assert.Empty(strangerReceived);
         }
 

@@ -8,6 +8,8 @@ using log4net;
 using Newtonsoft.Json;
 using Quicker.Common;
 using Quicker.Common.Entities;
+using Quicker.Common.Vm.Account;
+using Quicker.Common.Vm.Sync.V4;
 
 namespace Quicker.Domain.Services
 {
@@ -47,11 +49,9 @@ namespace Quicker.Domain.Services
         public UserSettings Settings { get; private set; } = new UserSettings();
 
         /// <summary>
-        /// Time the last sync finished; null before the first.
+        /// The server's time of the last sync, sent with the next; null before the first.
         /// </summary>
-        public DateTime? LastSyncTime { get; private set; }
-
-        public event EventHandler SyncCompleted;
+        public DateTime? LastSyncTimeUtc { get; private set; }
 
         /// <summary>
         /// Reads the settings, power keys and actions; a missing file keeps the defaults.
@@ -119,27 +119,70 @@ namespace Quicker.Domain.Services
         }
 
         /// <summary>
-        /// Starts a sync in the background. Plain stand-in for the data sync (the server side of
-        /// the sync is not part of this program): it writes the local data to the data folder and
-        /// reports the time it finished.
+        /// Starts a sync with the signed-in account in the background: the local actions go to
+        /// the web API as this machine's profile, with the time of the previous sync; the actions
+        /// of the profiles that come back replace the local ones of the same Id or are added, and
+        /// the actions are stored.
         /// </summary>
         public Task TriggerSync()
         {
-            return Task.Run(() =>
+            return Task.Run(async () =>
             {
+                if (string.IsNullOrEmpty(AccountToken))
+                {
+                    _logger.Info("未登录，不同步");
+                    return;
+                }
                 try
                 {
-                    Write(SettingsFile, Settings);
-                    Write(PowerKeysFile, _powerKeys);
+                    var profile = new ActionProfile { Id = Environment.MachineName, Name = Environment.MachineName, Actions = GetActions(), UpdateTimeUtc = DateTime.UtcNow };
+                    var result = await WebConnector.DoSync4Async(new SyncVm4 { LastSyncTimeUtc = LastSyncTimeUtc, Profiles = new List<ActionProfile> { profile } }).ConfigureAwait(false);
+                    var actions = _actions.ToList();
+                    foreach (var action in result.Data.Profiles.Where(x => !x.IsDeleted && x.Actions != null).SelectMany(x => x.Actions))
+                    {
+                        var index = actions.FindIndex(x => x.Id == action.Id);
+                        if (index >= 0) actions[index] = action;
+                        else actions.Add(action);
+                    }
+                    _actions = actions;
                     Write(ActionsFile, _actions);
-                    LastSyncTime = DateTime.Now;
-                    SyncCompleted?.Invoke(this, EventArgs.Empty);
+                    LastSyncTimeUtc = result.Data.SyncTimeUtc;
                 }
                 catch (Exception ex)
                 {
                     _logger.Error("同步失败", ex);
                 }
             });
+        }
+
+        /// <summary>
+        /// Signs in with the account of the app settings (AccountUserName, AccountPassword), if
+        /// one is set: the answer's token goes onto the web client and into AccountToken, its
+        /// account state into SetAccountState. A refused sign-in or an error is logged and leaves
+        /// the app signed out. Returns the answer, or null when not signed in.
+        /// </summary>
+        public async Task<AuthenticateResult2> SignInAsync()
+        {
+            var userName = Properties.Settings.Default.AccountUserName;
+            if (string.IsNullOrEmpty(userName)) return null;
+            try
+            {
+                var result = await WebConnector.Authenticate2(userName, Properties.Settings.Default.AccountPassword, null).ConfigureAwait(false);
+                if (!result.IsSuccess)
+                {
+                    _logger.Warn("登录失败：" + result.Message);
+                    return null;
+                }
+                WebConnector.SetToken(result.Data.Token);
+                AccountToken = result.Data.Token;
+                SetAccountState(result.Data.IsPro, result.Data.IsDemoUser, result.Data.DemoEndDate ?? DateTime.MinValue);
+                return result.Data;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("登录出错", ex);
+                return null;
+            }
         }
 
         /// <summary>
