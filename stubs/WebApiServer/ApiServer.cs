@@ -713,8 +713,8 @@ namespace WebApiServer
             {
                 var mine = Of(_textCommands, Need(r));
                 DateTime after = DateTime.MinValue;
-                // The client writes the time in its current culture; this process shares it.
-                if (r.Q("updatedAfter") != "" && !DateTime.TryParse(r.Q("updatedAfter"), out after))
+                // The client writes the time in the round-trip format.
+                if (r.Q("updatedAfter") != "" && !DateTime.TryParse(r.Q("updatedAfter"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out after))
                     return Fail<IList<TextCommand>>("时间格式不正确。");
                 IList<TextCommand> list = mine.Values.Where(x => x.UpdateTimeUtc > after).OrderBy(x => x.UpdateTimeUtc).ToList();
                 return Ok(list);

@@ -104,6 +104,9 @@ namespace Quicker.Tests.Web
             Assert.Equal(saved.Id, again.Id);
             Assert.Equal("11.0", again.FileVersion);
             Assert.Equal("Notepad", (await WebConnector.GetExeInfo("notepad.exe")).Data.Single().ProductName);
+            // A name with '+' reaches the server as it is.
+            await WebConnector.SaveExeFileInfoAsync(new ExeFileVersionVm { ExeName = "notepad++.exe", ProductName = "Notepad++" });
+            Assert.Equal("Notepad++", (await WebConnector.GetExeInfo("notepad++.exe")).Data.Single().ProductName);
 
             // Each save of an action backs it up; the counts are per action.
             await WebConnector.BackupActionAfterSave(action);

@@ -137,8 +137,9 @@ namespace Quicker.Domain.Services
             {
                 _registeredHotkeys.Add(PANEL_TRIGGER_KEY_ID, null);
             }
-            // With empty hotkey data the previous action list is kept in _actionHotKeyItems but
-            // nothing is registered for it.
+            // With empty hotkey data the action list is emptied, so a later process change
+            // registers nothing.
+            _actionHotKeyItems = new List<ActionHotKeyItem>();
             if (!string.IsNullOrEmpty(userSettingsHotkeys))
             {
                 var hotkeySettings = HotKeySettings.FromData(userSettingsHotkeys);

@@ -50,9 +50,7 @@ namespace Quicker.Domain.Services
             // The client must exist before its timeout can be set. CreateClient assigns _client,
             // and the timeout is then fixed at 25 seconds.
             CreateClient();
-            // This timeout is set only here in the static constructor. A client later rebuilt by
-            // CreateClient, for example from UpdateProxySettings, keeps HttpClient's default
-            // timeout instead.
+            // UpdateProxySettings sets the same timeout on the client it rebuilds.
             _client.Timeout = new TimeSpan(0, 0,25);
         }
 
@@ -162,6 +160,7 @@ namespace Quicker.Domain.Services
             try
             {
                 CreateClient();
+                _client.Timeout = new TimeSpan(0, 0, 25);
             }
             catch (Exception e)
             {
@@ -902,10 +901,9 @@ namespace Quicker.Domain.Services
 
         public static async Task<ApiResult<IList<ExeDto>>> GetExeInfo(params string[] exeList)
         {
-            // Names are joined with commas and placed in the URL without encoding. A name that
-            // contains ',' would be split into two on the server side. An empty array sends
-            // "exe=".
-            var exeStr = string.Join(",", exeList);
+            // Names are joined with commas and encoded into the URL. A name that contains ','
+            // would be split into two on the server side. An empty array sends "exe=".
+            var exeStr = Uri.EscapeDataString(string.Join(",", exeList));
             var url = (SERVER.TrimEnd('/')) + "/icons/GetExeInfo?exe=" + exeStr;
             var response = await _client.GetAsync(new Uri(url)).ConfigureAwait(false);
             if (response.IsSuccessStatusCode)
@@ -1279,8 +1277,8 @@ namespace Quicker.Domain.Services
         public static async Task<ApiResult<IList<TextCommand>>> GetTextCommandsAsync(DateTime? updatedAfter)
         {
             // A null updatedAfter gives "updatedAfter=", which asks for all commands. A non-null
-            // value is formatted with the current culture and is not encoded.
-            var url = SERVER.TrimEnd('/') + $"/TextCommands/GetAll?updatedAfter={updatedAfter}";
+            // value is sent encoded in the round-trip format.
+            var url = SERVER.TrimEnd('/') + $"/TextCommands/GetAll?updatedAfter={Uri.EscapeDataString(updatedAfter?.ToString("o", CultureInfo.InvariantCulture) ?? "")}";
             var response = await _client.GetAsync(new Uri(url)).ConfigureAwait(false);
             if (response.IsSuccessStatusCode)
             {

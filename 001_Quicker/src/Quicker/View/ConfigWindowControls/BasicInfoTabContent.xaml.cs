@@ -109,10 +109,15 @@ namespace Quicker.View.ConfigWindowControls
                     // The Run key may not exist under HKCU, so it is created.
                     if (rk == null)
                         rk = (RegistryKey)Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
-                    rk.SetValue("Quicker", AppHelper.GetAppExePath());
-
-                    if (rk != null)
-                        rk.Close();
+                    try
+                    {
+                        rk.SetValue("Quicker", AppHelper.GetAppExePath());
+                    }
+                    finally
+                    {
+                        if (rk != null)
+                            rk.Close();
+                    }
                 }
                 else
                 {

@@ -186,7 +186,7 @@ namespace Quicker.View.ConfigWindowControls
                     Filter = "可执行程序 (.exe)|*.exe|任意文件 (*.*)|*.*"
                 };
 
-                if (dlg.ShowDialog() == true)
+                if (dlg.ShowDialog() == true && !SpecialExeList.Any(x => x.ExeName.Equals(Path.GetFileName(dlg.FileName), StringComparison.OrdinalIgnoreCase)))
                 {
                     var path = dlg.FileName;
                     string title = path;

@@ -48,13 +48,13 @@ namespace Quicker.View.ConfigWindowControls
             // gestures.
             if (userSettings.OpenPopWithMiddleClick)
             {
-                if ((KeyButtonCombination)CbCircleMenuTrigger.SelectedItem == KeyButtonCombination.Middle)
+                if ((KeyButtonCombination?)CbCircleMenuTrigger.SelectedItem == KeyButtonCombination.Middle)
                 {
                     AppHelper.ShowWarning("中键用于激活面板时，不可用于触发轮盘或手势。");
                     return false;
                 }
 
-                if ((KeyButtonCombination) CbGestureTrigger.SelectedItem == KeyButtonCombination.Middle)
+                if ((KeyButtonCombination?) CbGestureTrigger.SelectedItem == KeyButtonCombination.Middle)
                 {
                     
                         AppHelper.ShowWarning("中键用于激活面板时，不可用于触发轮盘或手势。");
@@ -66,13 +66,13 @@ namespace Quicker.View.ConfigWindowControls
             // menu and gestures.
             if (userSettings.OpenPopWithRightPressMove)
             {
-                if ((KeyButtonCombination)CbCircleMenuTrigger.SelectedItem == KeyButtonCombination.Right)
+                if ((KeyButtonCombination?)CbCircleMenuTrigger.SelectedItem == KeyButtonCombination.Right)
                 {
                     AppHelper.ShowWarning("按右键移动激活面板时，不可用于触发轮盘。");
                     return false;
                 }
 
-                if ((KeyButtonCombination)CbGestureTrigger.SelectedItem == KeyButtonCombination.Right)
+                if ((KeyButtonCombination?)CbGestureTrigger.SelectedItem == KeyButtonCombination.Right)
                 {
                     AppHelper.ShowWarning("按右键移动激活面板时，不可用于触发轮盘。");
                     return false;
@@ -80,11 +80,11 @@ namespace Quicker.View.ConfigWindowControls
             }
 
             // NA is excluded so both triggers can be turned off at the same time without counting
-            // as a clash.
-            if ((KeyButtonCombination) CbCircleMenuTrigger.SelectedItem != KeyButtonCombination.NA)
+            // as a clash; no selection counts as NA.
+            if (((KeyButtonCombination?) CbCircleMenuTrigger.SelectedItem ?? KeyButtonCombination.NA) != KeyButtonCombination.NA)
             {
-                if ((KeyButtonCombination) CbCircleMenuTrigger.SelectedItem ==
-                    (KeyButtonCombination) CbGestureTrigger.SelectedItem)
+                if ((KeyButtonCombination?) CbCircleMenuTrigger.SelectedItem ==
+                    (KeyButtonCombination?) CbGestureTrigger.SelectedItem)
                 {
                     AppHelper.ShowWarning("轮盘与手势不可使用相同的触发按键。");
                     return false;
