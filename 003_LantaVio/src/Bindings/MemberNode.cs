@@ -151,7 +151,7 @@ namespace Bindings
                                 Children = new List<MemberNode>(),
                                 Name = name,
                                 NodeType = m.NodeType,
-                                IsExpanded = line.Contains("public"),
+                                IsExpanded = ln.Contains("public"),
                             };
                             parent.Children.Add(n);
                         }
@@ -169,9 +169,9 @@ namespace Bindings
             get
             {
                 // The key is the first token before a space or '(', trimmed of spaces, brackets
-                // and '='. For example, "Foo a As Integer" gives the key "Foo". This returns the
-                // first match, or null if there is none.
-                return (from x in Children where x.Name.Split(new[] { " ", "(" }, StringSplitOptions.RemoveEmptyEntries)[0].Trim(' ', '[', ']', '=') == name select x).FirstOrDefault();
+                // and '='; an empty name gives an empty key. For example, "Foo a As Integer" gives
+                // the key "Foo". This returns the first match, or null if there is none.
+                return (from x in Children where (x.Name.Split(new[] { " ", "(" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() ?? "").Trim(' ', '[', ']', '=') == name select x).FirstOrDefault();
 
             }
         }
@@ -181,7 +181,7 @@ namespace Bindings
             Func<string, MemberNode> getNode = code =>
                 {
                     // Only the text before the first '(', ')' or '=' is used as the name.
-                    var name = code.Split(new[] { ")", "(", "=" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                    var name = code.Split(new[] { ")", "(", "=" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() ?? "";
                     MemberNode it = this;
                     // A dotted name is followed one segment at a time from this node. If any
                     // segment is missing, the last segment is looked up directly under this node

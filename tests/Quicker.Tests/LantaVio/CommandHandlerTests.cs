@@ -132,6 +132,13 @@ namespace Quicker.Tests.LantaVio
             var nodes = MemberNode.Query("Namespace N\nClass C\nSub Foo(a As Integer)\nDim x\nDim y As Long");
             Assert.Equal(new[] { (MemberNodeType.Namespace, "N"), (MemberNodeType.Class, "C"), (MemberNodeType.Proc, "Foo a As Integer"), (MemberNodeType.Field, "y As Long") },
                 nodes.Select(n => (n.NodeType, n.Name)));
+            // Public members are flagged, in any case.
+            Assert.Equal(new[] { true, false }, MemberNode.Query("public void Bar()\nSub Baz()").Select(n => n.IsExpanded));
+
+            // A procedure line with no name gives a node that lookups pass over.
+            var module = new MemberNode { Children = MemberNode.Query("Sub ()\nSub Foo()") };
+            Assert.Equal("Foo", module["Foo"].Name);
+            Assert.Equal("Foo", new MemberNode { Children = MemberNode.Query("Sub Foo()") }.ResolveNode(module).Name);
         }
     }
 }
