@@ -282,6 +282,12 @@ namespace Quicker.Public.Extensions
 			string[] allKeys = nameValueCollection.AllKeys;
 			foreach (string text in allKeys)
 			{
+				// Text without '=' beside real pairs, e.g. "abc" in "a=1&abc", has no name and is
+				// skipped.
+				if (text == null)
+				{
+					continue;
+				}
 				// The NameValueCollection indexer joins repeated keys with commas, so "a=1&a=2"
 				// yields "1,2".
 				dictionary.Add(text, nameValueCollection[text]);
@@ -306,9 +312,8 @@ namespace Quicker.Public.Extensions
 			TimeSpan timeSpan = DateTime.Now - datetime;
 			if (timeSpan.TotalDays > 30.0)
 			{
-				// ToLocalTime treats an Unspecified kind as UTC and converts it; a Local value is
-				// unchanged.
-				return datetime.ToLocalTime().ToString("yyyy-MM-dd HH:mm");
+				// Only a UTC value is converted; Local and Unspecified values are shown as they are.
+				return (datetime.Kind == DateTimeKind.Utc ? datetime.ToLocalTime() : datetime).ToString("yyyy-MM-dd HH:mm");
 			}
 			if (timeSpan.TotalDays > 1.0)
 			{
@@ -831,7 +836,7 @@ namespace Quicker.Public.Extensions
 			{
 				throw new InvalidDataException("Length 需要大于3");
 			}
-			if (string.IsNullOrEmpty(value) || value.Length < length)
+			if (string.IsNullOrEmpty(value) || value.Length <= length)
 			{
 				return value;
 			}

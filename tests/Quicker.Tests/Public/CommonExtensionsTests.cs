@@ -57,6 +57,7 @@ namespace Quicker.Tests.Public
             Assert.Equal(("1,2", "中"), (parsed["a"], parsed["b"]));
             Assert.Empty("".QueryStringToDict());
             Assert.Throws<InvalidDataException>(() => "abc".QueryStringToDict());
+            Assert.Equal(new[] { "a" }, "a=1&abc".QueryStringToDict().Keys);
 
             var target = new Dictionary<string, object> { ["a"] = 1 };
             target.MergeFrom(new Dictionary<string, object> { ["a"] = 2, ["b"] = 3 }, false);
