@@ -129,6 +129,7 @@ namespace Quicker.ScreenSelectLib
             _backgroundOverlayBrush.Dispose();
             _highlightOverlayBrush.Dispose();
             _borderPen.Dispose();
+            _hintFont.Dispose();
         }
 
         public void Draw(PaintEventArgs e)

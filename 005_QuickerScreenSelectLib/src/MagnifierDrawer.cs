@@ -75,8 +75,8 @@ namespace Quicker.ScreenSelectLib
             var magnifierHeight = zoomSourceHeight * pixelZoomSize;
             var startY = magnifierHeight + MagnifierTextAreaHeight;
             //The coordinate of mouse to screen is too close.
-            bool isTooCloseScreenBottom = device.rcMonitor.bottom - pointInScreen.Y < startY + 10;
-            bool isTooCloseScreenRight = device.rcMonitor.right - pointInScreen.X < magnifierWidth + 10;
+            bool isTooCloseScreenBottom = device.rcMonitor.bottom - pointInScreen.Y < startY + MagnifierOffset;
+            bool isTooCloseScreenRight = device.rcMonitor.right - pointInScreen.X < magnifierWidth + MagnifierOffset;
             var startX = isTooCloseScreenRight ? pointInForm.X - magnifierWidth - MagnifierOffset : pointInForm.X + MagnifierOffset;
             // When flipped upward, the whole block of magnifier plus text area is moved above the
             // cursor.
@@ -177,6 +177,7 @@ namespace Quicker.ScreenSelectLib
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
             graphics.DrawString(_form.MagnifierHintText, _magnifierTextFont, Brushes.White,
                 textAreaRect.X + textAreaRect.Width / 2, positionY, sf);
+            sf.Dispose();
         }
 
         private void DrawCenterCell(Rectangle sourceRectangle, Graphics graphics)

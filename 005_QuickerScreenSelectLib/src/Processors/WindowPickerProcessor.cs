@@ -198,11 +198,11 @@ namespace Quicker.ScreenSelectLib.Processors
 		
 		private void DoSelection()
 		{
-			// The handle is the raw top element, not the root or control; the rectangle is from
-			// the last highlighted window.
+			// The handle is the highlighted window, or at Control level the top element that holds
+			// the control; the rectangle is from the last highlighted window.
 			var result = new ScreenSelectResult {
 	            IsSuccess = _prevHwnd != IntPtr.Zero,
-	            WindowHandle = _prevHwnd,
+	            WindowHandle = _detectLevel == WindowDetectLevel.Control ? _prevHwnd : _prevDetectHWnd,
 	            ControlHandle = _detectLevel == WindowDetectLevel.Control ? _prevDetectHWnd : IntPtr.Zero,
 	            Rectangle = _lastHWndRect
 	        };
