@@ -47,11 +47,8 @@ namespace Quicker.Domain.Services
             // with '/'. Every endpoint below adds a path that starts with '/'.
             SERVER = (Properties.Settings.Default.ApiServer.TrimEnd('/'))+"/api";
             _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-            // The client must exist before its timeout can be set. CreateClient assigns _client,
-            // and the timeout is then fixed at 25 seconds.
+            // CreateClient assigns _client with its 25 second timeout.
             CreateClient();
-            // UpdateProxySettings sets the same timeout on the client it rebuilds.
-            _client.Timeout = new TimeSpan(0, 0,25);
         }
 
         public static HttpClient GetClient()
@@ -86,6 +83,7 @@ namespace Quicker.Domain.Services
             if (httpClientHandler.SupportsAutomaticDecompression)
                 httpClientHandler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
             _client = new HttpClient(httpClientHandler);
+            _client.Timeout = new TimeSpan(0, 0,25);
 
             // The token is copied onto the new client because a rebuilt client starts with no
             // default headers. Without this, a proxy change would sign the user out of every later
@@ -160,7 +158,6 @@ namespace Quicker.Domain.Services
             try
             {
                 CreateClient();
-                _client.Timeout = new TimeSpan(0, 0, 25);
             }
             catch (Exception e)
             {
