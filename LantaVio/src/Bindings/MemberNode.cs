@@ -25,7 +25,7 @@ namespace Bindings
         /// </summary>
         public IList<MemberNode> Children { get => _Members; set => _Members = value; }
 
-        public bool IsExpanded { get => _IsPublic; set => _IsPublic = value; }
+        public bool IsPublic { get => _IsPublic; set => _IsPublic = value; }
 
         public string Label { get => _Label; set => _Label = value; }
 
@@ -151,7 +151,7 @@ namespace Bindings
                                 Children = new List<MemberNode>(),
                                 Name = name,
                                 NodeType = m.NodeType,
-                                IsExpanded = ln.Contains("public"),
+                                IsPublic = ln.Contains("public"),
                             };
                             parent.Children.Add(n);
                         }
@@ -218,7 +218,7 @@ namespace Bindings
                     // same-named non-field child of p. The node p is returned only when the net
                     // count is zero. For example, 2 children in m that each match once in p give 2
                     // - 2 = 0.
-                    if (p != null && !p.IsExpanded)
+                    if (p != null && !p.IsPublic)
                     {
                         var i = 0;
                         foreach (var ref1 in m.Children.Where(x => x.NodeType != MemberNodeType.Field))

@@ -133,7 +133,7 @@ namespace Quicker.Tests.LantaVio
             Assert.Equal(new[] { (MemberNodeType.Namespace, "N"), (MemberNodeType.Class, "C"), (MemberNodeType.Proc, "Foo a As Integer"), (MemberNodeType.Field, "y As Long") },
                 nodes.Select(n => (n.NodeType, n.Name)));
             // Public members are flagged, in any case.
-            Assert.Equal(new[] { true, false }, MemberNode.Query("public void Bar()\nSub Baz()").Select(n => n.IsExpanded));
+            Assert.Equal(new[] { true, false }, MemberNode.Query("public void Bar()\nSub Baz()").Select(n => n.IsPublic));
 
             // A procedure line with no name gives a node that lookups pass over.
             var module = new MemberNode { Children = MemberNode.Query("Sub ()\nSub Foo()") };
