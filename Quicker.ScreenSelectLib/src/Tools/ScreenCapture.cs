@@ -26,7 +26,7 @@ namespace Quicker.ScreenSelectLib.Tools
                 bmp.MakeTransparent();
                 Graphics graph = Graphics.FromImage(bmp);
                 NativeMethods.BitBlt(graph.GetHdc(), 0, 0,
-                    width, height, hscrdc, x, y, (NativeMethods.TernaryRasterOperations)0x40cc0020);
+                    width, height, hscrdc, x, y, NativeMethods.TernaryRasterOperations.SRCCOPY | NativeMethods.TernaryRasterOperations.CAPTUREBLT);
                 // Only metadata changes here. At scale 1.5 the bitmap reports 144 DPI with the
                 // same pixel size.
                 bmp.SetResolution((float)(96 * dpiScale.X), (float)(96 * dpiScale.Y));
