@@ -90,8 +90,7 @@ namespace Quicker.ScreenSelectLib
                 {
                     // In SpotLight mode the hint sits 3 pixels below the selection, outside the
                     // dimmed mask.
-                    var rect = new Rectangle(_highlightRect.Left, _highlightRect.Bottom + 3, textSize.Width, textSize.Height);
-                    return rect;
+                    return new Rectangle(_highlightRect.Left, _highlightRect.Bottom + 3, textSize.Width, textSize.Height);
                 }
                 else
                 {
