@@ -73,15 +73,15 @@ namespace Quicker.ScreenSelectLib
             this.pixelZoomSize = (int)(PIXEL_ZOOM_SIZE_BASE * device.dpiX / 96D);
             var magnifierWidth = zoomSourceWidth * pixelZoomSize;
             var magnifierHeight = zoomSourceHeight * pixelZoomSize;
-            var startY = magnifierHeight + MagnifierTextAreaHeight;
+            var heightWithText = magnifierHeight + MagnifierTextAreaHeight;
             //The coordinate of mouse to screen is too close.
-            bool isTooCloseScreenBottom = device.rcMonitor.bottom - pointInScreen.Y < startY + MagnifierOffset;
+            bool isTooCloseScreenBottom = device.rcMonitor.bottom - pointInScreen.Y < heightWithText + MagnifierOffset;
             bool isTooCloseScreenRight = device.rcMonitor.right - pointInScreen.X < magnifierWidth + MagnifierOffset;
             var startX = isTooCloseScreenRight ? pointInForm.X - magnifierWidth - MagnifierOffset : pointInForm.X + MagnifierOffset;
             // When flipped upward, the whole block of magnifier plus text area is moved above the
             // cursor.
-            var startY2 = isTooCloseScreenBottom ? pointInForm.Y - MagnifierOffset - startY : pointInForm.Y + MagnifierOffset;
-            return new Rectangle(startX, startY2, magnifierWidth, magnifierHeight);
+            var startY = isTooCloseScreenBottom ? pointInForm.Y - MagnifierOffset - heightWithText : pointInForm.Y + MagnifierOffset;
+            return new Rectangle(startX, startY, magnifierWidth, magnifierHeight);
         }
 
         public void Update(Point mousePoint)
