@@ -225,8 +225,8 @@ namespace Quicker.ScreenSelectLib
             }
             for (int i = 1; i < sourceRectangle.Height; i++)
             {
-                var x = _magnifierRect.Top + i * pixelZoomSize;
-                graphics.DrawLine(_magnifierGridPen, new Point(_magnifierRect.Left, x), new Point(_magnifierRect.Right, x));
+                var y = _magnifierRect.Top + i * pixelZoomSize;
+                graphics.DrawLine(_magnifierGridPen, new Point(_magnifierRect.Left, y), new Point(_magnifierRect.Right, y));
             }
         }
 
