@@ -1148,9 +1148,7 @@ namespace Quicker.Public.Extensions
 						else if (Char.GetUnicodeCategory(c) == UnicodeCategory.Control)
 						{
 							stringBuilder.Append("\\u");
-							StringBuilder stringBuilder2 = stringBuilder;
-							int value = c;
-							stringBuilder2.Append(value.ToString("x4"));
+							stringBuilder.Append(((int)c).ToString("x4"));
 						}
 						else
 						{
@@ -1161,9 +1159,7 @@ namespace Quicker.Public.Extensions
 					break;
 				}
 				stringBuilder.Append("\\u");
-				StringBuilder stringBuilder3 = stringBuilder;
-				int value2 = (int)c;
-				stringBuilder3.Append(value2.ToString("x4"));
+				stringBuilder.Append(((int)c).ToString("x4"));
 			}
 			return stringBuilder.ToString();
 		}
