@@ -653,20 +653,20 @@ namespace Quicker.Public.Extensions
 			{
 				return Uri.EscapeDataString(value);
 			}
-			int num = 65519;
-			int num2 = value.Length / num;
+			int chunkLength = 65519;
+			int fullChunkCount = value.Length / chunkLength;
 			StringBuilder stringBuilder = new StringBuilder((int)((double)value.Length * 1.2));
-			// For 140000 characters, num2 is 2: chunks cover 0 to 65518 and 65519 to 131037, and
-			// the last pass takes the remaining 8962 characters.
-			for (int i = 0; i <= num2; i++)
+			// For 140000 characters, fullChunkCount is 2: chunks cover 0 to 65518 and 65519 to
+			// 131037, and the last pass takes the remaining 8962 characters.
+			for (int i = 0; i <= fullChunkCount; i++)
 			{
-				if (i < num2)
+				if (i < fullChunkCount)
 				{
-					stringBuilder.Append(Uri.EscapeDataString(value.Substring(num * i, num)));
+					stringBuilder.Append(Uri.EscapeDataString(value.Substring(chunkLength * i, chunkLength)));
 				}
 				else
 				{
-					stringBuilder.Append(Uri.EscapeDataString(value.Substring(num * i)));
+					stringBuilder.Append(Uri.EscapeDataString(value.Substring(chunkLength * i)));
 				}
 			}
 			return stringBuilder.ToString();
