@@ -655,7 +655,7 @@ namespace Quicker.Public.Extensions
 			}
 			int chunkLength = 65519;
 			int fullChunkCount = value.Length / chunkLength;
-			StringBuilder stringBuilder = new StringBuilder((int)((double)value.Length * 1.2));
+			StringBuilder stringBuilder = new StringBuilder((int)(value.Length * 1.2));
 			// For 140000 characters, fullChunkCount is 2: chunks cover 0 to 65518 and 65519 to
 			// 131037, and the last pass takes the remaining 8962 characters.
 			for (int i = 0; i <= fullChunkCount; i++)
