@@ -123,10 +123,10 @@ namespace Quicker.Public.Extensions
 			// order.
 			T[] array = (T[])Enum.GetValues(src.GetType());
 			// An undefined value has index -1, so Next returns the first value.
-			int num = Array.IndexOf(array, src) + 1;
-			if (array.Length != num)
+			int nextIndex = Array.IndexOf(array, src) + 1;
+			if (array.Length != nextIndex)
 			{
-				return array[num];
+				return array[nextIndex];
 			}
 			if (!stopOnEnd)
 			{
@@ -144,10 +144,10 @@ namespace Quicker.Public.Extensions
 			T[] array = (T[])Enum.GetValues(src.GetType());
 			// An undefined value gives -2 here and wraps to the last value unless stopAtBegin is
 			// set.
-			int num = Array.IndexOf(array, src) - 1;
-			if (num >= 0)
+			int prevIndex = Array.IndexOf(array, src) - 1;
+			if (prevIndex >= 0)
 			{
-				return array[num];
+				return array[prevIndex];
 			}
 			if (!stopAtBegin)
 			{
@@ -178,9 +178,9 @@ namespace Quicker.Public.Extensions
 		{
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			string[] allKeys = collection.AllKeys;
-			foreach (string text in allKeys)
+			foreach (string key in allKeys)
 			{
-				dictionary.Add(text, collection[text]);
+				dictionary.Add(key, collection[key]);
 			}
 			return dictionary;
 		}
@@ -231,10 +231,10 @@ namespace Quicker.Public.Extensions
 		public static string ToQueryString<T>(this IDictionary<string, T> dict)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = 0;
+			int count = 0;
 			foreach (KeyValuePair<string, T> item in dict)
 			{
-				if (num > 0)
+				if (count > 0)
 				{
 					stringBuilder.Append("&");
 				}
@@ -242,7 +242,7 @@ namespace Quicker.Public.Extensions
 				stringBuilder.Append("=");
 				// A null value gives "key="; spaces become %20, not '+'.
 				stringBuilder.Append(Uri.EscapeDataString(item.Value?.ToString() ?? ""));
-				num++;
+				count++;
 			}
 			return stringBuilder.ToString();
 		}
@@ -250,10 +250,10 @@ namespace Quicker.Public.Extensions
 		public static string ToQueryString<T>(this IDictionary<string, T> dict, bool encodeKey, bool encodeValue)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = 0;
+			int count = 0;
 			foreach (KeyValuePair<string, T> item in dict)
 			{
-				if (num > 0)
+				if (count > 0)
 				{
 					stringBuilder.Append("&");
 				}
@@ -261,9 +261,9 @@ namespace Quicker.Public.Extensions
 				// parses.
 				stringBuilder.Append(encodeKey ? Uri.EscapeDataString(item.Key) : item.Key);
 				stringBuilder.Append("=");
-				string text = item.Value?.ToString() ?? "";
-				stringBuilder.Append(encodeValue ? Uri.EscapeDataString(text) : text);
-				num++;
+				string value = item.Value?.ToString() ?? "";
+				stringBuilder.Append(encodeValue ? Uri.EscapeDataString(value) : value);
+				count++;
 			}
 			return stringBuilder.ToString();
 		}
@@ -280,17 +280,17 @@ namespace Quicker.Public.Extensions
 			}
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			string[] allKeys = nameValueCollection.AllKeys;
-			foreach (string text in allKeys)
+			foreach (string key in allKeys)
 			{
 				// Text without '=' beside real pairs, e.g. "abc" in "a=1&abc", has no name and is
 				// skipped.
-				if (text == null)
+				if (key == null)
 				{
 					continue;
 				}
 				// The NameValueCollection indexer joins repeated keys with commas, so "a=1&a=2"
 				// yields "1,2".
-				dictionary.Add(text, nameValueCollection[text]);
+				dictionary.Add(key, nameValueCollection[key]);
 			}
 			return dictionary;
 		}
@@ -414,9 +414,9 @@ namespace Quicker.Public.Extensions
 			{
 				throw new ArgumentNullException("items");
 			}
-			if (list is List<T> list2)
+			if (list is List<T> concreteList)
 			{
-				list2.AddRange(items);
+				concreteList.AddRange(items);
 				return;
 			}
 			foreach (T item in items)
@@ -536,7 +536,7 @@ namespace Quicker.Public.Extensions
 
 		public static string ToBase64String(this Image image, ImageFormat format = null, bool addHeader = false)
 		{
-			string text = string.Empty;
+			string header = string.Empty;
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				if (format == null)
@@ -549,9 +549,9 @@ namespace Quicker.Public.Extensions
 				{
 					// ImageFormat.ToString gives names like "Png", producing
 					// "data:image/png;base64,".
-					text = "data:image/" + format.ToString().ToLower() + ";base64,";
+					header = "data:image/" + format.ToString().ToLower() + ";base64,";
 				}
-				return string.IsNullOrEmpty(text) ? Convert.ToBase64String(memoryStream.ToArray()) : (text + Convert.ToBase64String(memoryStream.ToArray()));
+				return string.IsNullOrEmpty(header) ? Convert.ToBase64String(memoryStream.ToArray()) : (header + Convert.ToBase64String(memoryStream.ToArray()));
 			}
 		}
 
@@ -910,10 +910,10 @@ namespace Quicker.Public.Extensions
 			// Restores '=' padding that callers may have dropped, e.g. "YWI" (length 3) becomes
 			// "YWI=". A remainder of 1 can't be completed this way and ends in the FormatException
 			// below.
-			int num = base64EncodedData.Length % 4;
-			if (num > 0)
+			int remainder = base64EncodedData.Length % 4;
+			if (remainder > 0)
 			{
-				base64EncodedData += new string('=', 4 - num);
+				base64EncodedData += new string('=', 4 - remainder);
 			}
 			try
 			{
@@ -934,15 +934,15 @@ namespace Quicker.Public.Extensions
 				// also 2.
 				return 1;
 			}
-			int num = 1;
+			int lineCount = 1;
 			foreach (char c in value)
 			{
 				if (c == '\n')
 				{
-					num++;
+					lineCount++;
 				}
 			}
-			return num;
+			return lineCount;
 		}
 
 		public static bool EqualsAny(this string value, bool ignoreCase, params string[] others)
@@ -1023,12 +1023,12 @@ namespace Quicker.Public.Extensions
 			{
 				return stringInfo.SubstringByTextElements(start);
 			}
-			int num = maxLength;
-			if (num > lengthInTextElements - start)
+			int length = maxLength;
+			if (length > lengthInTextElements - start)
 			{
-				num = lengthInTextElements - start;
+				length = lengthInTextElements - start;
 			}
-			return stringInfo.SubstringByTextElements(start, num);
+			return stringInfo.SubstringByTextElements(start, length);
 		}
 
 		public static string ToSBC(this string input)
@@ -1223,9 +1223,9 @@ namespace Quicker.Public.Extensions
 
 		public static bool IsAny(this int value, params int[] values)
 		{
-			foreach (int num in values)
+			foreach (int item in values)
 			{
-				if (num == value)
+				if (item == value)
 				{
 					return true;
 				}
