@@ -255,10 +255,10 @@ namespace Quicker.Public.Entities
             }
 
             var result = new List<CommonOperationItem>();
-            fn(nodes, result);
+            addItems(nodes, result);
             return result;
 
-            void fn(IList<NestedTextNode> nodes, IList<CommonOperationItem> items, int trimStartLen = 0)
+            void addItems(IList<NestedTextNode> nodes, IList<CommonOperationItem> items, int trimStartLen = 0)
             {
                 foreach (var node in nodes)
                 {
@@ -286,7 +286,7 @@ namespace Quicker.Public.Entities
                         if (childNodes.HasData())
                         {
                             item.Children = new List<CommonOperationItem>();
-                            fn(childNodes, item.Children);
+                            addItems(childNodes, item.Children);
                         }
 
                         if (childMenuNodes.HasData())
@@ -294,7 +294,7 @@ namespace Quicker.Public.Entities
                             item.Menu = new List<CommonOperationItem>();
                             // The 2 passed here applies only to this level; deeper nodes under a
                             // sub-menu entry are called with no trim.
-                            fn(childMenuNodes, item.Menu, 2);
+                            addItems(childMenuNodes, item.Menu, 2);
                         }
                     }
                 }
