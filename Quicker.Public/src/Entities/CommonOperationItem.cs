@@ -859,11 +859,9 @@ namespace Quicker.Public.Entities
                     }
                 }
             }
-            // index never changes, so top-level items always start at indent zero.
-            var index = 0;
             foreach (var item in items)
             {
-                addItem(item, index);
+                addItem(item, 0);
             }
             return sb.ToString();
         }
