@@ -40,10 +40,10 @@ namespace Quicker.Public.Entities
 
 		[JsonProperty("info")]
 		
-		public BrowserMenuClickData.BrowserClickInfo Info { get; set; }
+		public BrowserClickInfo Info { get; set; }
 		[JsonProperty("tab")]
 		
-		public BrowserMenuClickData.BrowserTabInfo Tab { get; set; }
+		public BrowserTabInfo Tab { get; set; }
 		
 		/// <summary>
 		/// Has no JsonProperty, so it is filled in separately from the click JSON rather than read
@@ -132,7 +132,7 @@ namespace Quicker.Public.Entities
 			public int Index { get; set; }
 			[JsonProperty("mutedInfo")]
 			
-			public BrowserMenuClickData.MutedInfo MutedInfo { get; set; }
+			public MutedInfo MutedInfo { get; set; }
 			[JsonProperty("pinned")]
 			
 			public bool Pinned { get; set; }

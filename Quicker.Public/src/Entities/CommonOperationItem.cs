@@ -68,7 +68,7 @@ namespace Quicker.Public.Entities
                 IsSeparator = true;
                 return;
             }
-            (Icon, Title, Description) = CommonOperationItem.ExtractIconAndTitle(title);
+            (Icon, Title, Description) = ExtractIconAndTitle(title);
         }
 
         
