@@ -14,7 +14,7 @@ namespace Quicker.Public.Entities
             // Counts every line, blank ones included, so node line numbers and error messages
             // match the source lines.
             var lineNumber = 0;
-            var firstIdentedLineNumber = 0;
+            var firstIndentedLineNumber = 0;
             var previousIndentLevel = -1;
             var rootNode = new NestedTextNode(-1, "root");
             parentNodes.Push(new KeyValuePair<int, NestedTextNode>(-1, rootNode));
@@ -37,7 +37,7 @@ namespace Quicker.Public.Entities
 
                 // The indent level is the raw count of indent characters, not a tab or space
                 // width.
-                var indentLevel = GetIndentLevel(indentText, lineNumber, ref indentationChar, ref firstIdentedLineNumber);
+                var indentLevel = GetIndentLevel(indentText, lineNumber, ref indentationChar, ref firstIndentedLineNumber);
 
                 // Equal or smaller indent makes a sibling; after any unindent the stack top is the
                 // parent of that level.
@@ -82,7 +82,7 @@ namespace Quicker.Public.Entities
             } while (parentNodes.Peek().Key != indentLevel);
         }
 
-        static int GetIndentLevel(string indentText, int lineNumber, ref char? indentationChar, ref int firstIdentedLineNumber)
+        static int GetIndentLevel(string indentText, int lineNumber, ref char? indentationChar, ref int firstIndentedLineNumber)
         {
             if (indentText.Length > 0) //  as long as its not on the left margin
             {
@@ -92,7 +92,7 @@ namespace Quicker.Public.Entities
                 if (indentationChar == null)
                 {
                     indentationChar = indentText[0];
-                    firstIdentedLineNumber = lineNumber;
+                    firstIndentedLineNumber = lineNumber;
                 }
 
                 // Only tabs and spaces are compared. Other whitespace characters pass this check

@@ -31,9 +31,9 @@ namespace Quicker.Public.Entities
         /// </summary>
         public NestedTextNode AddChild(int lineNumber, string content)
         {
-            var myNode = new NestedTextNode(lineNumber, content);
-            Children.Add(myNode);
-            return myNode;
+            var child = new NestedTextNode(lineNumber, content);
+            Children.Add(child);
+            return child;
         }
     }
 }

@@ -18,8 +18,8 @@ namespace Quicker.Public.Extensions
 
         public static void Sort<T>(this IList<T> list) where T : IComparable<T>
         {
-            var comparision = new Comparison<T>((l, r) => l.CompareTo(r));
-            list.Sort(comparision);
+            var comparison = new Comparison<T>((l, r) => l.CompareTo(r));
+            list.Sort(comparison);
         }
 
         /// <summary>
