@@ -48,7 +48,7 @@ namespace Quicker.Public.Searching
             // words.
             OriginSearchWords = OriginSearch.Split(new []{' '}, StringSplitOptions.RemoveEmptyEntries);
             // Can be the very same array instance as OriginSearchWords.
-            SearchWords = searchEqualOriginSearch ? OriginSearchWords : Search.Split(new []{' '}, StringSplitOptions.RemoveEmptyEntries);;
+            SearchWords = searchEqualOriginSearch ? OriginSearchWords : Search.Split(new []{' '}, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
