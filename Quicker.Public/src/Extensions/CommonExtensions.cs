@@ -121,16 +121,16 @@ namespace Quicker.Public.Extensions
 			}
 			// Enum.GetValues lists values sorted by their underlying value, not by declaration
 			// order.
-			T[] array = (T[])Enum.GetValues(src.GetType());
+			T[] values = (T[])Enum.GetValues(src.GetType());
 			// An undefined value has index -1, so Next returns the first value.
-			int nextIndex = Array.IndexOf(array, src) + 1;
-			if (array.Length != nextIndex)
+			int nextIndex = Array.IndexOf(values, src) + 1;
+			if (values.Length != nextIndex)
 			{
-				return array[nextIndex];
+				return values[nextIndex];
 			}
 			if (!stopOnEnd)
 			{
-				return array[0];
+				return values[0];
 			}
 			return src;
 		}
@@ -141,17 +141,17 @@ namespace Quicker.Public.Extensions
 			{
 				throw new ArgumentException($"Argument {typeof(T).FullName} is not an Enum");
 			}
-			T[] array = (T[])Enum.GetValues(src.GetType());
+			T[] values = (T[])Enum.GetValues(src.GetType());
 			// An undefined value gives -2 here and wraps to the last value unless stopAtBegin is
 			// set.
-			int prevIndex = Array.IndexOf(array, src) - 1;
+			int prevIndex = Array.IndexOf(values, src) - 1;
 			if (prevIndex >= 0)
 			{
-				return array[prevIndex];
+				return values[prevIndex];
 			}
 			if (!stopAtBegin)
 			{
-				return array[array.Length - 1];
+				return values[values.Length - 1];
 			}
 			return src;
 		}
@@ -761,8 +761,8 @@ namespace Quicker.Public.Extensions
 				return null;
 			}
 			// Blank lines are dropped; the first matching line wins.
-			string[] array = value.Split(new string[3] { "\r\n", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string text in array)
+			string[] lines = value.Split(new string[3] { "\r\n", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
+			foreach (string text in lines)
 			{
 				if (text.StartsWith(line))
 				{
