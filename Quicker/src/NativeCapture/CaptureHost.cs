@@ -199,10 +199,10 @@ internal partial class CaptureHost
     internal interface ICaptureDeviceFactory
     {
         [PreserveSig]
-        int CreateSession(hgCPcpYKhnQ6sQwGAWy p0);
+        int CreateSession(CaptureKind p0);
 
         [PreserveSig]
-        int CreateDeviceList(hgCPcpYKhnQ6sQwGAWy p0, out IDeviceList p1);
+        int CreateDeviceList(CaptureKind p0, out IDeviceList p1);
     }
 
     [Guid("6E1BDC8B-4569-4E02-B870-BA7FAFA5DCC7")]

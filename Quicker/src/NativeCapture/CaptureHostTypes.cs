@@ -1,7 +1,6 @@
 namespace NativeCapture;
 
-// The two value types the capture interfaces pass to native code, under the names the interfaces
-// give them. Both travel as 32-bit integers.
+// The two value types the capture interfaces pass to native code. Both travel as 32-bit integers.
 
 /// <summary>
 /// A format value that ICaptureEvents.OnInitialized reports.
@@ -13,6 +12,6 @@ internal enum laxDGlY1cSThNRnsiaG : int
 /// <summary>
 /// The kind of capture that ICaptureDeviceFactory creates a session or device list for.
 /// </summary>
-internal enum hgCPcpYKhnQ6sQwGAWy : int
+internal enum CaptureKind : int
 {
 }
