@@ -3,7 +3,7 @@ namespace NativeCapture;
 // The two value types the capture interfaces pass to native code. Both travel as 32-bit integers.
 
 /// <summary>
-/// A format value that ICaptureEvents.OnInitialized reports.
+/// A value that ICaptureEvents.OnInitialized reports.
 /// </summary>
 internal enum laxDGlY1cSThNRnsiaG : int
 {
