@@ -108,7 +108,7 @@ namespace Quicker.View.ConfigWindowControls
                     var rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                     // The Run key may not exist under HKCU, so it is created.
                     if (rk == null)
-                        rk = (RegistryKey)Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
+                        rk = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
                     try
                     {
                         rk.SetValue("Quicker", AppHelper.GetAppExePath());

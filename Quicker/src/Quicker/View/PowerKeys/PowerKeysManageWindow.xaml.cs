@@ -161,7 +161,7 @@ namespace Quicker.View.PowerKeys
             // filter has to be attached again every time.
             LvActions.ItemsSource = CurrentPowerKey.KeyActions.OrderBy(x => x.AdornKey)
                 .ThenBy(x => x.SecondaryKey).ThenBy(x => x.BindingProcessName);
-            ((CollectionView)CollectionViewSource.GetDefaultView(LvActions.ItemsSource)).Filter = ActionFilter;
+            CollectionViewSource.GetDefaultView(LvActions.ItemsSource).Filter = ActionFilter;
         }
 
         private void Save()
@@ -171,8 +171,7 @@ namespace Quicker.View.PowerKeys
 
         private void RefreshActionList()
         {
-            var view = (CollectionView)CollectionViewSource.GetDefaultView(LvActions.ItemsSource);
-            view?.Refresh();
+            CollectionViewSource.GetDefaultView(LvActions.ItemsSource)?.Refresh();
         }
 
         private bool ActionFilter(object obj)

@@ -322,7 +322,7 @@ namespace Quicker.View.X.Nodes
         {
             try
             {
-                string paste = (string)Clipboard.GetText();
+                string paste = Clipboard.GetText();
                 paste = ICSharpCode.AvalonEdit.Document.TextUtilities.NormalizeNewLines(paste, Environment.NewLine);
                 if (paste.Contains(Environment.NewLine))
                 {
