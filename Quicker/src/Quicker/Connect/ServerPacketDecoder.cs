@@ -89,9 +89,8 @@ namespace Quicker.Connect
                 //构造数据内容
                 byte[] data = new byte[dataLen];
                 Array.Copy(buffer, headPos + 8, data, 0, dataLen);
-                var x = new ServerPacket(version, (Opcode)opcode, data);
                 //触发事件
-                OnPacketDecoded(x);
+                OnPacketDecoded(new ServerPacket(version, (Opcode)opcode, data));
                 dataEnd = offset + 8 + dataLen;
                 dataSize -= (8 + dataLen);
                 return (true, dataEnd, dataSize);

@@ -193,8 +193,7 @@ namespace Quicker.Domain.Connect
         {
             if (IsConnected())
             {
-                var msgObj = new RequestActiveMessage();
-                SendMessage(msgObj);
+                SendMessage(new RequestActiveMessage());
             }
             else
             {

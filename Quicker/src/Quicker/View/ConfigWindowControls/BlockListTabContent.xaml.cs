@@ -137,8 +137,7 @@ namespace Quicker.View.ConfigWindowControls
             }
 
             var mContextMenu = new ContextMenu();
-            Style menuItemStyle = FindResource("MenuItemStyle") as Style;
-            mContextMenu.Style = menuItemStyle;
+            mContextMenu.Style = FindResource("MenuItemStyle") as Style;
 
             foreach (var item in items)
             {

@@ -109,8 +109,7 @@ namespace Quicker.View.PowerKeys
             CbPowerKeys.ItemsSource = list;
             if (selectKey != null)
             {
-                var key = list.FirstOrDefault(x => x.Key == (int)selectKey.Value);
-                CbPowerKeys.SelectedItem = key;
+                CbPowerKeys.SelectedItem = list.FirstOrDefault(x => x.Key == (int)selectKey.Value);
             }
             else
             {
@@ -120,8 +119,7 @@ namespace Quicker.View.PowerKeys
                 var firstEnabledKey = _powerKeys.Values.OrderBy(x => x.Key).FirstOrDefault(x => x.IsEnabled)?.Key;
                 if (firstEnabledKey != null)
                 {
-                    var key = list.FirstOrDefault(x => x.Key == firstEnabledKey);
-                    CbPowerKeys.SelectedItem = key;
+                    CbPowerKeys.SelectedItem = list.FirstOrDefault(x => x.Key == firstEnabledKey);
                 }
                 else if (CbPowerKeys.Items.Count > 0)
                 {

@@ -241,8 +241,7 @@ namespace Quicker.View.X.Nodes
                     {
                         // The fixed-value entry is the only one with a null key besides the create
                         // entry, and it comes first, so FirstOrDefault picks it.
-                        ActionVariable firstDft = UseableVariables.FirstOrDefault(x => string.IsNullOrEmpty(x.Key));
-                        CbVariables.SelectedItem = firstDft;
+                        CbVariables.SelectedItem = UseableVariables.FirstOrDefault(x => string.IsNullOrEmpty(x.Key));
                     }
                 }
             }
@@ -278,8 +277,7 @@ namespace Quicker.View.X.Nodes
             {
                 using (StreamReader sr = new StreamReader(fs))
                 {
-                    string readTextFile = sr.ReadToEnd();
-                    return readTextFile;
+                    return sr.ReadToEnd();
                 }
             }
         }
@@ -646,9 +644,7 @@ namespace Quicker.View.X.Nodes
             window.Owner = Window.GetWindow(this);
             if (window.ShowDialog() == true)
             {
-                WinAppItem exeFile = window.SelectedFile;
-
-                SetTextValue(exeFile.FullPath);
+                SetTextValue(window.SelectedFile.FullPath);
             }
         }
 
@@ -702,10 +698,9 @@ namespace Quicker.View.X.Nodes
             var r = designer.ShowDialog();
             if (r == true)
             {
-                var resultForm = designer.ResultForm;
                 // The Tag is only replaced when the designer returns true, so cancelling keeps the
                 // previous form.
-                LblFormInfo.Tag = JsonConvert.SerializeObject(resultForm);
+                LblFormInfo.Tag = JsonConvert.SerializeObject(designer.ResultForm);
             }
         }
 
