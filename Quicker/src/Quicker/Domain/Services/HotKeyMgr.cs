@@ -249,22 +249,22 @@ namespace Quicker.Domain.Services
         {
             // Actions bound to the same key combination share one registration; the matching item
             // decides at press time which action runs.
-            var action = _registeredHotkeys.Values.FirstOrDefault(x => x != null && x.HotkeyId >= ACTION_HOTKEY_START && x.KeyData == item.Keys);
+            var registeredItem = _registeredHotkeys.Values.FirstOrDefault(x => x != null && x.HotkeyId >= ACTION_HOTKEY_START && x.KeyData == item.Keys);
 
-            if (action == null)
+            if (registeredItem == null)
             {
                 var idx = FindUseableHotkeyId();
-                action = new RegisteredHotkeyItem(item.Keys, idx, new[] { item });
+                registeredItem = new RegisteredHotkeyItem(item.Keys, idx, new[] { item });
                 // The entry is stored even if the system registration fails, so the id stays
                 // reserved and such a failure is not recorded in FailedHotkeys.
-                _registeredHotkeys[idx] = action;
+                _registeredHotkeys[idx] = registeredItem;
                 RegisterHotkey(item.Keys, idx);
             }
             else
             {
-                if (!action.ActionHotKeyItems.Contains(item))
+                if (!registeredItem.ActionHotKeyItems.Contains(item))
                 {
-                    action.ActionHotKeyItems.Add(item);
+                    registeredItem.ActionHotKeyItems.Add(item);
                 }
             }
         }
