@@ -8,7 +8,7 @@ namespace System.Net.Security
     /// </summary>
     public static class ShutdownAsyncFix
     {
-        public static Task ShutdownAsync(this SslStream steam)
+        public static Task ShutdownAsync(this SslStream stream)
         {
             return Task.CompletedTask;
         }
