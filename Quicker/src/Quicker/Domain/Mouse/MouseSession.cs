@@ -21,7 +21,7 @@ namespace Quicker.Domain.Mouse
         /// <summary>
         /// 此会话产生的鼠标动作
         /// </summary>
-        public MouseAction ActionAction { get; set; }
+        public MouseAction MouseAction { get; set; }
         /// <summary>
         /// 会话开始后tick数量
         /// </summary>
@@ -80,7 +80,7 @@ namespace Quicker.Domain.Mouse
             }
 
             ResetPoints();
-            // Zero marks "not started" in EscapedTicks; TickCount can be zero or wrap, in which
+            // Zero marks "not started" in ElapsedTicks; TickCount can be zero or wrap, in which
             // case elapsed time is read incorrectly.
             _sessionStartTicks = Environment.TickCount;
             PointTargetInfo = pointTargetInfo;
@@ -100,7 +100,7 @@ namespace Quicker.Domain.Mouse
         public void ClearTask()
         {
             _sessionStartTicks = 0;
-            ActionAction = null;
+            MouseAction = null;
             PointTargetInfo = null;
             Screen = null;
             this.KeyboardActionTriggered = false;
@@ -111,7 +111,7 @@ namespace Quicker.Domain.Mouse
         /// 会话开始后经过的tick数量
         /// </summary>
         /// <returns>-1表示还未开始,其它数字为毫秒数</returns>
-        public int EscapedTicks()
+        public int ElapsedTicks()
         {
             if (_sessionStartTicks == 0) return -1;
             // TickCount wraps after about 24.9 days; the subtraction still gives the correct
