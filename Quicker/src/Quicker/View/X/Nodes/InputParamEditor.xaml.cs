@@ -589,10 +589,10 @@ namespace Quicker.View.X.Nodes
                 {
                     // The stored value is matched to list items ignoring case, so "ABC" still
                     // selects an item whose value is "abc".
-                    SelectionItem dft = _paramDef.SelectionItems.FirstOrDefault(x=>string.Equals(x.Value,param.Value,StringComparison.OrdinalIgnoreCase));
-                    if (dft != null)
+                    SelectionItem matchedItem = _paramDef.SelectionItems.FirstOrDefault(x=>string.Equals(x.Value,param.Value,StringComparison.OrdinalIgnoreCase));
+                    if (matchedItem != null)
                     {
-                        CbEnum.SelectedItem = dft;
+                        CbEnum.SelectedItem = matchedItem;
                     }
                     else if (_paramDef.AllowInput)
                     {
