@@ -1089,8 +1089,8 @@ namespace Quicker.Domain.Services
                 // ArgumentOutOfRangeException, and a non-Guid value makes Guid.Parse throw
                 // FormatException. Anything after the 36 characters, such as extra query
                 // parameters, is ignored.
-                var program = url.Substring(urlPrefix.Length, 36);
-                var result = await DownloadSubProgramAsync(Guid.Parse(program), null).ConfigureAwait(false);
+                var programId = url.Substring(urlPrefix.Length, 36);
+                var result = await DownloadSubProgramAsync(Guid.Parse(programId), null).ConfigureAwait(false);
                 return result;
             }
             else
