@@ -135,7 +135,7 @@ namespace Quicker.Utilities
         /// from ContextButtonIndexStart), adds them to buttons by index and passes each to init.
         /// A button's background is the inherited ActionButton.InvalidButtonColor.
         /// </summary>
-        public static void CreateToggleButtonsOnCavas(Canvas canvas, int rows, int cols, bool isGlobal, double size,
+        public static void CreateToggleButtonsOnCanvas(Canvas canvas, int rows, int cols, bool isGlobal, double size,
             double margin, IDictionary<int, ToggleButton> buttons, Action<ToggleButton> init)
         {
             var start = isGlobal ? 0 : ContextButtonIndexStart;

@@ -92,7 +92,7 @@ namespace Quicker.View.Controls
             this.CanvasContext.Height = 205;
             CanvasGlobal.Width = CanvasContext.Width = 205;
 
-            AppHelper.CreateToggleButtonsOnCavas(this.CanvasGlobal, 3, 4, true, 50, 1, this._buttonsDict, button =>
+            AppHelper.CreateToggleButtonsOnCanvas(this.CanvasGlobal, 3, 4, true, 50, 1, this._buttonsDict, button =>
             {
                 button.Focusable = true;
                 button.PreviewKeyDown += ButtonOnPreviewKeyDown;
@@ -102,7 +102,7 @@ namespace Quicker.View.Controls
                 button.PreviewMouseDown += this.ButtonOnClick;
             });
 
-            AppHelper.CreateToggleButtonsOnCavas(this.CanvasContext, 4, 4, false, 50, 1, this._buttonsDict, button =>
+            AppHelper.CreateToggleButtonsOnCanvas(this.CanvasContext, 4, 4, false, 50, 1, this._buttonsDict, button =>
             {
                 button.Focusable = true;
                 button.PreviewKeyDown += ButtonOnPreviewKeyDown;
