@@ -16,7 +16,7 @@ namespace Quicker.Common.Connect
             var pkt = new byte[data.Length + 8];
             pkt[0] = pkt[1] = 0xEF;
             pkt[2] = 0x01; //version.
-            pkt[3] = 0x01; //short data
+            pkt[3] = (byte)Opcode.ShortData;
             pkt[4] = (byte)((data.Length & 0xff000000) >> 24);
             pkt[5] = (byte)((data.Length & 0x00ff0000) >> 16);
             pkt[6] = (byte)((data.Length & 0x0000ff00) >> 8);
