@@ -151,7 +151,7 @@ namespace Quicker.View.PowerKeys
             // Virtual key codes 1 to 6 are the mouse buttons. For them the option is disabled and
             // stays at the value AddMouseKeys gave, true, so a mouse leader key keeps its normal
             // click.
-            ChkEnableDefaultAction.IsEnabled = CurrentPowerKey.Key > 6;
+            ChkEnableDefaultAction.IsEnabled = CurrentPowerKey.Key > (int)VirtualKeyCode.XBUTTON2;
             // Runs before the list is bound, so the group tab is already restored and the filter
             // below reads the right group.
             UpdateGroups();
