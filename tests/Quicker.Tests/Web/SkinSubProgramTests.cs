@@ -21,9 +21,9 @@ namespace Quicker.Tests.Web
             File.WriteAllBytes(image, new byte[] { 1, 2, 3, 4 });
             var url = (await WebConnector.UploadFile(image, UserFileType.SkinImage)).Data;
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, await new HttpClient().GetByteArrayAsync(url));
-            var skinId = (await WebConnector.ShareSkinSync(new ShareSkinVm { Name = "夜间", Data = "{\"Background\":\"" + url + "\"}" })).Data;
-            Assert.Contains(url, (await WebConnector.GetSkinSync(skinId)).Data.Data);
-            Assert.False((await WebConnector.GetSkinSync(Guid.NewGuid())).IsSuccess);
+            var skinId = (await WebConnector.ShareSkinAsync(new ShareSkinVm { Name = "夜间", Data = "{\"Background\":\"" + url + "\"}" })).Data;
+            Assert.Contains(url, (await WebConnector.GetSkinAsync(skinId)).Data.Data);
+            Assert.False((await WebConnector.GetSkinAsync(Guid.NewGuid())).IsSuccess);
 
             // Sub-programs: a title once per user unless overwritten.
             var title = "取选中文本" + Guid.NewGuid().ToString("N");

@@ -953,7 +953,7 @@ namespace Quicker.Domain.Services
             }
         }
 
-        internal static async Task<ApiResult<Guid>> ShareSkinSync(ShareSkinVm vm)
+        internal static async Task<ApiResult<Guid>> ShareSkinAsync(ShareSkinVm vm)
         {
             var url = SERVER.TrimEnd('/') + "/skin/shareskin";
             var httpResponseMessage = await _client.PostAsJsonAsync(url, vm).ConfigureAwait(false);
@@ -964,7 +964,7 @@ namespace Quicker.Domain.Services
         }
 
 
-        internal static async Task<ApiResult<GetSkinDto>> GetSkinSync(Guid id)
+        internal static async Task<ApiResult<GetSkinDto>> GetSkinAsync(Guid id)
         {
             var url = SERVER.TrimEnd('/') + $"/skin/getskin?id={id}";
             var response = await _client.GetAsync(new Uri(url)).ConfigureAwait(false);
